@@ -13,7 +13,7 @@ namespace LanneLix
         {
             FileStream ostrm;
             StreamWriter writer;
-            ostrm = new FileStream(string.Format(AppState.sInDir + @"\XCHANGE{0}.in", sRight), FileMode.Create, FileAccess.Write);
+            ostrm = new FileStream(string.Format(AppState.sInDir + @"/XCHANGE{0}.in", sRight), FileMode.Create, FileAccess.Write);
             writer = new StreamWriter(ostrm);
             writer.WriteLine(sDesc + sLogString);
             writer.Close();

@@ -16,15 +16,15 @@ namespace LanneLix
         static void Main() 
         { 
             string sApplPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            prpar.sPrnCfgFile = sApplPath + "\\settings.json";
+            prpar.sPrnCfgFile = sApplPath + "/settings.json";
             
             RegistryConfig.AssemblyProduct = AppUtilities.GetAssembProduct();
             RegistryConfig.AssemblyVersion = AppUtilities.GetAssembVer();
 
             AppState.grandParent = Path.GetDirectoryName(sApplPath);
-            AppState.sInDir = AppState.grandParent + "\\PU-IN";
-            AppState.sOutDir = AppState.grandParent + "\\PU-OUT";
-            AppState.sLogDir = AppState.grandParent + "\\PU-LOG";
+            AppState.sInDir = AppState.grandParent + "/PU-IN";
+            AppState.sOutDir = AppState.grandParent + "/PU-OUT";
+            AppState.sLogDir = AppState.grandParent + "/PU-LOG";
             prpar.sDirApp = sApplPath;
 
             AppUtilities.DelRenamedFiles(sApplPath);
@@ -186,11 +186,11 @@ namespace LanneLix
 
             if (RegistryConfig.Targetlink.IndexOf("Test") > 0)
             {
-                RegistryConfig.sAplCerPath = sApplPath + "\\fiskalcistest.cer";
+                RegistryConfig.sAplCerPath = sApplPath + "/fiskalcistest.cer";
             }
             else
             {
-                RegistryConfig.sAplCerPath = sApplPath + "\\fiskalcis.cer";
+                RegistryConfig.sAplCerPath = sApplPath + "/fiskalcis.cer";
             }
             if (!File.Exists(RegistryConfig.sAplCerPath))
             {

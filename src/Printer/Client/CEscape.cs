@@ -388,7 +388,7 @@ namespace Printeri.Printer
         public bool PrintQrGraf(LPrinter lp, string sLinkData)
         {
             prpar.iImageFile++;
-            string sImageFile = string.Format(@"C:\ZENTEMEX\PU-APP\QR\{0}.bmp", prpar.iImageFile);
+            string sImageFile = string.Format(@"C:/ZENTEMEX/PU-APP/QR/{0}.bmp", prpar.iImageFile);
 
             using (QRCoder.QRCodeGenerator qrGenerator = new QRCoder.QRCodeGenerator())
             {
@@ -449,7 +449,7 @@ namespace Printeri.Printer
         {
             string stime = string.Format("{0:s}", DateTime.Now);
             string sLogFileName = string.Format("{0:yyyyMMdd}-Error", DateTime.Now);
-            using (StreamWriter errorFile = File.AppendText(string.Format(@"C:\ZENTEMEX\PU-LOG\PRN{0}.log", sLogFileName)))
+            using (StreamWriter errorFile = File.AppendText(string.Format(@"C:/ZENTEMEX/PU-LOG/PRN{0}.log", sLogFileName)))
             {
                 errorFile.WriteLine("{0} {1} {2}", sDesc, stime, sLogString);
                 errorFile.Flush();

@@ -208,7 +208,7 @@ namespace LanneLix.Fiscal
                 }
 
             }
-                using (StreamWriter sw = File.AppendText(string.Format(AppState.grandParent + @"\PU-LOG\{0}.log", txtFilePath)))
+                using (StreamWriter sw = File.AppendText(string.Format(AppState.grandParent + @"/PU-LOG/{0}.log", txtFilePath)))
                 {
                     sw.WriteLine("{0} {1}\r\n--", sDesc, sLogString);
                     sw.Flush();
@@ -238,7 +238,7 @@ namespace LanneLix.Fiscal
         {
             string dt = MiscHelpers.DohvatiFormatiranoTrenutnoDatumVrijeme();
 
-            using (StreamWriter sw = File.AppendText(AppState.grandParent + @"\PU-LOG\PrijavePoslovnogProstora.txt"))
+            using (StreamWriter sw = File.AppendText(AppState.grandParent + @"/PU-LOG/PrijavePoslovnogProstora.txt"))
             {
                 sw.WriteLine("{0}  {1}", dt, "ID Prijave posl. prostora = " + BusinessPremises.IdPrijavePP);
                 dt = "                   ";
@@ -827,9 +827,9 @@ namespace LanneLix.Fiscal
                 InvoiceFiles.sFileExt = InvoiceFiles.sFileBody.Substring(sep, InvoiceFiles.sFileBody.Length - sep).ToUpper();
                 InvoiceFiles.sFileBody = InvoiceFiles.sFileBody.Substring(0, sep);
             }
-            InvoiceFiles.sFileOut = AppState.grandParent + @"\PU-OUT\" + InvoiceFiles.sFileBody + ".out";
-            InvoiceFiles.sFileNameErr = AppState.grandParent + @"\PU-IN\" + InvoiceFiles.sFileBody + ".err";
-            InvoiceFiles.sFileWait = AppState.grandParent + @"\PU-IN\" + InvoiceFiles.sFileBody + ".inw";
+            InvoiceFiles.sFileOut = AppState.grandParent + @"/PU-OUT/" + InvoiceFiles.sFileBody + ".out";
+            InvoiceFiles.sFileNameErr = AppState.grandParent + @"/PU-IN/" + InvoiceFiles.sFileBody + ".err";
+            InvoiceFiles.sFileWait = AppState.grandParent + @"/PU-IN/" + InvoiceFiles.sFileBody + ".inw";
 
             if (!File.Exists(InvoiceFiles.sFilePath))
             {
@@ -1627,7 +1627,7 @@ namespace LanneLix.Fiscal
             System.Threading.Thread.Sleep(20);
             try
             {
-                string[] filePaths = Directory.GetFiles(AppState.sInDir + "\\", "*.in");
+                string[] filePaths = Directory.GetFiles(AppState.sInDir + "/", "*.in");
                 int n = filePaths.Length;
                 if (n > 0)
                 {
@@ -1658,7 +1658,7 @@ namespace LanneLix.Fiscal
             string fileName = "";
             string filePath;
 
-            string[] filePaths = Directory.GetFiles(AppState.sInDir + "\\", "*.inw");
+            string[] filePaths = Directory.GetFiles(AppState.sInDir + "/", "*.inw");
             int n = filePaths.Length;
             if (n > 0)
             {
@@ -1687,7 +1687,7 @@ namespace LanneLix.Fiscal
 
             try
             {
-                string[] filePaths = Directory.GetFiles(AppState.sInDir + "\\", "*.inw");
+                string[] filePaths = Directory.GetFiles(AppState.sInDir + "/", "*.inw");
                 int iBr1 = filePaths.Length;
                 if (iBr1 > 1)
                 {
@@ -1746,8 +1746,8 @@ namespace LanneLix.Fiscal
             {
                 sBody = sBody.Substring(0, sep);
             }
-            sOutFile = AppState.grandParent + @"\PU-OUT\" + sBody + ".out";
-            sErrFile = AppState.grandParent + @"\PU-IN\" + sBody + ".err";
+            sOutFile = AppState.grandParent + @"/PU-OUT/" + sBody + ".out";
+            sErrFile = AppState.grandParent + @"/PU-IN/" + sBody + ".err";
 
             if (File.Exists(sErrFile))
             {

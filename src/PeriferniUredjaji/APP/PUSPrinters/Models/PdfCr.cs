@@ -33,13 +33,13 @@ namespace Printeri
             Left += dLeft;
             Right = Left + 4.0;
             dCentar = (Left + Right) / 2.0;
-            sLogoFile = string.Format(@"{0}\logo\{1}", prpar.sDestFolder, "logo_net.jpg");
+            sLogoFile = string.Format(@"{0}/logo/{1}", prpar.sDestFolder, "logo_net.jpg");
             if (File.Exists(sLogoFile))
             {
                 bLogoExist = true;
             }
 
-            string pdfPrn64 = string.Format(@"{0}\{1}", prpar.sDestFolder, sRacun);
+            string pdfPrn64 = string.Format(@"{0}/{1}", prpar.sDestFolder, sRacun);
 
             Document = new PdfDocument(PaperType.A4, false, UnitOfMeasure.Inch, pdfPrn64);
             DefineFontResources();

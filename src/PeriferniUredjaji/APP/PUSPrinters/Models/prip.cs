@@ -8,9 +8,9 @@ namespace Printeri
     {
         public static PrinterModel[] Printers;
 
-        public static string sDestFolder = @"C:\ZENTEMEX\XCHANGE-PDF";
-        public static string sQrFolder = @"C:\ZENTEMEX\PU-APP\QR";
-        public static string sXchFile = @"C:\ZENTEMEX\Xprint.prn";
+        public static string sDestFolder = @"C:/ZENTEMEX/XCHANGE-PDF";
+        public static string sQrFolder = @"C:/ZENTEMEX/PU-APP/QR";
+        public static string sXchFile = @"C:/ZENTEMEX/Xprint.prn";
         // dali se radi o PU bez pisača ili s pisačom i dobivvene su konktene linije Printer Data za ispis COD128...
         public static int iImageFile = 0;
         public static string sDirApp = "";

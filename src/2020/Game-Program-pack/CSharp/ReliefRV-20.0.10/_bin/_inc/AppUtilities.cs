@@ -231,7 +231,7 @@ namespace LanneLix
             string strFilePath;
             int iLength = strIn.Length;
             if (iLength == 0) { return strOut; }
-            int iName = strIn.LastIndexOf("\\");
+            int iName = strIn.LastIndexOf("/");
             if (iName < 0)
             {
                 strOut = "_" + strIn;
@@ -506,7 +506,7 @@ namespace LanneLix
             string sMsg = "";
             string sDirTemp = "";
             string sZipFileName = @"fiskalcis.zip";
-            sDirTemp = sDirApp + @"\";
+            sDirTemp = sDirApp + @"/";
             string sFullPath = sDirTemp + sZipFileName;
             if (File.Exists(sFullPath))
             {
@@ -1188,7 +1188,7 @@ namespace LanneLix
             string stime = string.Format("{0:s}", DateTime.Now);
             string sFileName = string.Format("{0:yyyyMMdd}-Error", DateTime.Now);
             AppState.bSnimanje = false;
-            using (StreamWriter w = File.AppendText(string.Format(AppState.grandParent + @"\PU-LOG\{0}.log", sFileName)))
+            using (StreamWriter w = File.AppendText(string.Format(AppState.grandParent + @"/PU-LOG/{0}.log", sFileName)))
             {
                 w.WriteLine("{0} {1} {2}", sDesc, stime, sLogString);
                 w.Flush(); w.Close();

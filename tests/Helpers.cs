@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using LanneLix;
+
+namespace LanneLix.Tests
+{
+    static class Helpers
+    {
+        // a fresh program folder: <tmp>/app beside PU-IN, PU-OUT, PU-LOG, as Program.Main lays them
+        public static string NewAppDirs()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "lannelix-" + Guid.NewGuid().ToString("N"));
+            AppState.grandParent = root;
+            AppState.sInDir = root + "/PU-IN";
+            AppState.sOutDir = root + "/PU-OUT";
+            AppState.sLogDir = root + "/PU-LOG";
+            foreach (string d in new[] { root + "/app", AppState.sInDir, AppState.sOutDir, AppState.sLogDir })
+            {
+                Directory.CreateDirectory(d);
+            }
+            return root;
+        }
+
+        // serves one file's bytes over HTTP on 127.0.0.1 until disposed; returns the base address
+        public static IDisposable ServeFile(string name, byte[] body, out string baseUrl)
+        {
+            int port = 40000 + new Random().Next(20000);
+            baseUrl = "http://127.0.0.1:" + port + "/";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(baseUrl);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext ctx = listener.GetContext();
+                        bool found = ctx.Request.Url.AbsolutePath == "/" + name;
+                        ctx.Response.StatusCode = found ? 200 : 404;
+                        if (found)
+                        {
+                            ctx.Response.OutputStream.Write(body, 0, body.Length);
+                        }
+                        ctx.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+    }
+}
