@@ -586,7 +586,11 @@ namespace LanneLix.Fiscal
                 return;
             }
             AppState.TempValue1 = line.Substring(4, 1).Trim();
-            if (AppState.TempValue1 == "0")
+            if (RegistryConfig.bAutoUpit)
+            {
+                RegistryConfig.bAutoUpit = false;
+            }
+            else if (AppState.TempValue1 == "0")
             {
                 RegistryConfig.bOffLine = true;
                 AppUtilities.TrcLogError("D180", " 0 -> Promjena moda u OFF-LINE");
