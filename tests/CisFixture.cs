@@ -90,7 +90,7 @@ namespace LanneLix.Tests
     }
 
     [CollectionDefinition("CIS")]
-    public class CisCollection : ICollectionFixture<CisFixture>
+    public class CisCollection : ICollectionFixture<CisFixture>, ICollectionFixture<SqlFixture>
     {
     }
 }
