@@ -21,20 +21,20 @@ namespace LanneLix.Tests
             sql.Configure("MJ1");
         }
 
-        private static string Serial(string prefix)
+        internal static string Serial(string prefix)
         {
             return prefix + new Random().Next(10000000, 99999999).ToString();
         }
 
-        private static void Insert(string serial, decimal iznos, decimal provizija, int storno, int firac, int fisrac, string oibCert = CisFixture.Oib, string oibOper = "01234567890", string fmd = "", string fjed = "")
+        internal static void Insert(string serial, decimal iznos, decimal provizija, int storno, int firac, int fisrac, string oibCert = CisFixture.Oib, string oibOper = "01234567890", string fmd = "", string fjed = "", string tl = "2026-12-10")
         {
             SqlFixture.Sql(string.Format(System.Globalization.CultureInfo.InvariantCulture,
                 "INSERT INTO blagajnicke_transakcije (serijski_broj, datum_i_vrijeme_transakcije, tec_tl_datum_tecajne_liste, iznos_u_kunama, iznos_provizije, serijski_broj_tiskanog_obrasca, status_storna, fiblag, firac, fisrac, fstatus, fsstat, foib_cert, foib_oper, fmd, fjed) " +
-                "VALUES ('{0}', '2026-12-10 09:30:00', '2026-12-10 00:00:00', {1}, {2}, 'A-1', {3}, 1, {4}, {5}, 0, {6}, '{7}', '{8}', '{9}', '{10}')",
-                serial, iznos, provizija, storno, firac, fisrac, storno == 1 ? 0 : -1, oibCert, oibOper, fmd, fjed));
+                "VALUES ('{0}', '{11} 09:30:00', '{11}', {1}, {2}, 'A-1', {3}, 1, {4}, {5}, 0, {6}, '{7}', '{8}', '{9}', '{10}')",
+                serial, iznos, provizija, storno, firac, fisrac, storno == 1 ? 0 : -1, oibCert, oibOper, fmd, fjed, tl));
         }
 
-        private static void Dxch(string serial, string storno = "")
+        internal static void Dxch(string serial, string storno = "")
         {
             File.WriteAllText(AppState.sInDir + "/XCHANGE" + serial + "2026" + storno + ".in", "DXCH" + serial + "10.12.2026T09:30:00" + storno + "\r\n");
             MiscHelpers.ReadInFiles();

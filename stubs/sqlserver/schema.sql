@@ -2,7 +2,7 @@
 CREATE TABLE IF NOT EXISTS blagajnicke_transakcije (
     serijski_broj NVARCHAR(10) NOT NULL,
     datum_i_vrijeme_transakcije DATETIME NOT NULL,
-    tec_tl_datum_tecajne_liste DATETIME NOT NULL,
+    tec_tl_datum_tecajne_liste DATETIME NOT NULL,   -- a day: stored as 'YYYY-MM-DD', as the program compares it
     iznos_u_kunama DECIMAL(18,2),
     iznos_provizije DECIMAL(18,2),
     serijski_broj_tiskanog_obrasca NVARCHAR(20) DEFAULT '',

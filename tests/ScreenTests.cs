@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace LanneLix.Tests
+{
+    // the exchange office's screen and its anti-money-laundering view, driven as their buttons do
+    [Collection("CIS")]
+    public class ScreenTests
+    {
+        public ScreenTests(CisFixture cis, SqlFixture sql)
+        {
+            cis.Configure();
+            sql.Configure("MJ1");
+        }
+
+        private static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private static void Call(object form, string name, params object[] args)
+        {
+            form.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        private static string[] Serials(DataGridView grid)
+        {
+            return ((DataTable)grid.DataSource).Rows.Cast<DataRow>().Select(r => (string)r["serijski_broj"]).ToArray();
+        }
+
+        [Fact]
+        public void Screen_ListsTransactions_Echoes_AndFiscalisesAll()
+        {
+            string buy = ExchangeTests.Serial("O0"), sale = ExchangeTests.Serial("P0"), done = ExchangeTests.Serial("P0");
+            SqlFixture.Sql("INSERT INTO tecajna_lista VALUES (90, '2031-01-15', 'A')");
+            SqlFixture.Sql("INSERT INTO db_config VALUES (0, 'pkorisnik', '', 'tvrtka', 'TEST D.O.O.')");
+            ExchangeTests.Insert(buy, 500m, 5m, 0, 21, 0, tl: "2031-01-15");
+            ExchangeTests.Insert(sale, 200m, 0m, 1, 22, 23, tl: "2031-01-15");
+            ExchangeTests.Insert(done, 100m, 0m, 0, 24, 0, tl: "2031-01-16");
+            SqlFixture.Sql("UPDATE blagajnicke_transakcije SET fstatus = 5 WHERE serijski_broj = '" + done + "'");
+
+            XCHANGE_RACUNI frm = new XCHANGE_RACUNI();
+            frm.Show();
+            DataGridView grid = Field<DataGridView>(frm, "DATA_GRID_RACUNI");
+            Call(frm, "InsertTrans", "NE");
+            Assert.Equal(new[] { buy, sale }, Serials(grid).OrderBy(s => s).ToArray());
+            Assert.Equal("TEST", PageLayoutSettings.CompanyName.Substring(0, 4));
+
+            Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2031, 1, 15);
+            Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2031, 1, 16);
+            Call(frm, "InsertTrans", "PR");
+            Assert.Equal(3, Serials(grid).Length);
+            Field<DateTimePicker>(frm, "dtDatumObrade").Value = new DateTime(2031, 1, 16);
+            Call(frm, "InsertTrans", "TR");
+            Assert.Equal(new[] { done }, Serials(grid));
+
+            Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
+            Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Field<Label>(frm, "lblMessage").Text);
+
+            Call(frm, "InsertTrans", "NE");
+            Call(frm, "btnFiskaliziraj_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "XCHANGE" + buy + "2031.in", "XCHANGE" + sale + "2031.in", "XCHANGE" + sale + "2031S.in" },
+                Directory.GetFiles(AppState.sInDir).Select(Path.GetFileName).OrderBy(s => s).ToArray());
+            Assert.Equal("DXCH" + sale + "15.01.2031T09:30:00S", File.ReadAllText(AppState.sInDir + "/XCHANGE" + sale + "2031S.in").TrimEnd());
+        }
+
+        [Fact]
+        public void MoneyLaunderingView_ShowsThePeriodsTransactionsFromTheAmountUp()
+        {
+            string small = ExchangeTests.Serial("O0"), large = ExchangeTests.Serial("P0");
+            ExchangeTests.Insert(small, 9999.99m, 0m, 0, 31, 0, tl: "2032-03-01");
+            ExchangeTests.Insert(large, 10000m, 0m, 0, 32, 0, tl: "2032-03-01");
+
+            ZakonPranjeNovca frm = new ZakonPranjeNovca();
+            Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2032, 3, 1);
+            Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2032, 3, 1);
+            Field<TextBox>(frm, "tbIznos").Text = "10000,00";
+            Call(frm, "btnPrikazi_Click", null, EventArgs.Empty);
+
+            PrintGView view = Application.OpenForms.OfType<PrintGView>().Last();
+            Assert.Equal(new[] { large }, view.dtp.Rows.Cast<DataRow>().Select(r => (string)r["serijski_broj"]).ToArray());
+            Assert.True(view.bLandScape);
+            Assert.Equal(PageLayoutSettings.CompanyName, view.sFirma);
+            view.Close();
+        }
+    }
+}
