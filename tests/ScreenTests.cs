@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Diagnostics;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -26,6 +28,24 @@ namespace LanneLix.Tests
         private static void Call(object form, string name, params object[] args)
         {
             form.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        // prints on the CUPS queue "PDF" (cups-pdf) and gives the text of the PDF it makes
+        private static string PrintToPdfQueue(PrintDocument doc)
+        {
+            string dir = Environment.GetEnvironmentVariable("HOME") + "/PDF";
+            Directory.CreateDirectory(dir);
+            int before = Directory.GetFiles(dir).Length;
+            doc.PrinterSettings.PrinterName = "PDF";
+            doc.Print();
+            for (int i = 0; i < 300 && Directory.GetFiles(dir).Length == before; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            string pdf = new DirectoryInfo(dir).GetFiles().OrderBy(f => f.LastWriteTime).Last().FullName;
+            System.Threading.Thread.Sleep(500);
+            Process p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+            return p.StandardOutput.ReadToEnd();
         }
 
         private static string[] Serials(DataGridView grid)
@@ -58,6 +78,8 @@ namespace LanneLix.Tests
             Field<DateTimePicker>(frm, "dtDatumObrade").Value = new DateTime(2031, 1, 16);
             Call(frm, "InsertTrans", "TR");
             Assert.Equal(new[] { done }, Serials(grid));
+            Call(frm, "InsertTrans", "PR");
+            Assert.Contains("OD: 15.01.2031 DO 16.01.2031 - TEST D.O.O.", PrintToPdfQueue(Field<PrintDocument>(frm, "printDocument1")));
 
             Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
             Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Field<Label>(frm, "lblMessage").Text);
@@ -76,17 +98,23 @@ namespace LanneLix.Tests
             ExchangeTests.Insert(small, 9999.99m, 0m, 0, 31, 0, tl: "2032-03-01");
             ExchangeTests.Insert(large, 10000m, 0m, 0, 32, 0, tl: "2032-03-01");
 
+            PageLayoutSettings.CompanyName = "TEST D.O.O.";    // as the screen that opens the view sets it
             ZakonPranjeNovca frm = new ZakonPranjeNovca();
+            frm.Show();
             Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2032, 3, 1);
             Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2032, 3, 1);
             Field<TextBox>(frm, "tbIznos").Text = "10000,00";
             Call(frm, "btnPrikazi_Click", null, EventArgs.Empty);
 
             PrintGView view = Application.OpenForms.OfType<PrintGView>().Last();
+            Application.DoEvents();
             Assert.Equal(new[] { large }, view.dtp.Rows.Cast<DataRow>().Select(r => (string)r["serijski_broj"]).ToArray());
             Assert.True(view.bLandScape);
             Assert.Equal(PageLayoutSettings.CompanyName, view.sFirma);
+            string printed = PrintToPdfQueue(Field<PrintDocument>(view, "printDocument1"));
+            Assert.Contains("TEST D.O.O.", printed);   // under Mono, libgdiplus prints no text drawn into a rectangle: the grid's cells
             view.Close();
+            frm.Close();
         }
     }
 }

@@ -443,6 +443,7 @@ namespace LanneLix
         iTotalWidth = 0;
         foreach (DataGridViewColumn dgvGridCol in DATA_GRID_RACUNI.Columns)
         {
+          dgvGridCol.DefaultCellStyle.ApplyStyle(DATA_GRID_RACUNI.DefaultCellStyle);   // Mono's column InheritedStyle holds only the column's own style
           iTotalWidth += dgvGridCol.Width;
         }
       }

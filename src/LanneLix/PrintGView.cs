@@ -156,6 +156,7 @@ namespace LanneLix
                 iTotalWidth = 0;
                 foreach (DataGridViewColumn dgGridCol in DATA_GRID_PRN.Columns)
                 {
+                    dgGridCol.DefaultCellStyle.ApplyStyle(DATA_GRID_PRN.DefaultCellStyle);   // Mono's column InheritedStyle holds only the column's own style
                     iTotalWidth += dgGridCol.Width;
                 }
             }
