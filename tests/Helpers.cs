@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using LanneLix;
 
@@ -52,6 +53,17 @@ namespace LanneLix.Tests
                 }
             }) { IsBackground = true }.Start();
             return listener;
+        }
+
+        // a screen's control or handler, as its buttons reach them
+        public static T Field<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        public static void Call(object form, string name, params object[] args)
+        {
+            form.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
         }
     }
 }

@@ -123,10 +123,10 @@ namespace LanneLix.Tests
         {
             PRN_CONFIG frm = new PRN_CONFIG();
             frm.Show();
-            Field<TextBox>(frm, "tb_naziv").Text = "/dev/usb/lp0";
-            Field<ComboBox>(frm, "cb_code").SelectedIndex = 2;
-            Field<ComboBox>(frm, "cb_driver").SelectedIndex = 1;
-            Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
+            Helpers.Field<TextBox>(frm, "tb_naziv").Text = "/dev/usb/lp0";
+            Helpers.Field<ComboBox>(frm, "cb_code").SelectedIndex = 2;
+            Helpers.Field<ComboBox>(frm, "cb_driver").SelectedIndex = 1;
+            Helpers.Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
             frm.Close();
             prpar.Printers = null;
 
@@ -145,10 +145,10 @@ namespace LanneLix.Tests
             frm.Show();
             foreach (string chk in new[] { "chkDrawerPin2", "chkIznosDBLH", "chkAddRow", "chkGraficQR" })
             {
-                Field<CheckBox>(frm, chk).Checked = chk != "chkGraficQR";
+                Helpers.Field<CheckBox>(frm, chk).Checked = chk != "chkGraficQR";
             }
-            Field<ComboBox>(frm, "cmbLevel").Text = "Q";
-            Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
+            Helpers.Field<ComboBox>(frm, "cmbLevel").Text = "Q";
+            Helpers.Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
             gbool.bDrawerPIN2 = gbool.bIznosDblH = gbool.bAddEmptyRow = false;
             gbool.bGraficQR = true;
             gbool.iLevel = 0;
@@ -195,16 +195,6 @@ namespace LanneLix.Tests
             sb.Clear();
             pr.PrintFinish(s => sb.Append(s));
             Assert.Equal("\u001DV\u0001\u001Bp\0\u001E\u001E", sb.ToString());
-        }
-
-        private static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        private static void Call(object form, string name, params object[] args)
-        {
-            form.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
         }
     }
 }

@@ -20,16 +20,6 @@ namespace LanneLix.Tests
             sql.Configure("MJ1");
         }
 
-        private static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        private static void Call(object form, string name, params object[] args)
-        {
-            form.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
-        }
-
         // prints on the CUPS queue "PDF" (cups-pdf) and gives the text of the PDF it makes
         private static string PrintToPdfQueue(PrintDocument doc)
         {
@@ -66,26 +56,26 @@ namespace LanneLix.Tests
 
             XCHANGE_RACUNI frm = new XCHANGE_RACUNI();
             frm.Show();
-            DataGridView grid = Field<DataGridView>(frm, "DATA_GRID_RACUNI");
-            Call(frm, "InsertTrans", "NE");
+            DataGridView grid = Helpers.Field<DataGridView>(frm, "DATA_GRID_RACUNI");
+            Helpers.Call(frm, "InsertTrans", "NE");
             Assert.Equal(new[] { buy, sale }, Serials(grid).OrderBy(s => s).ToArray());
             Assert.Equal("TEST", PageLayoutSettings.CompanyName.Substring(0, 4));
 
-            Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2031, 1, 15);
-            Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2031, 1, 16);
-            Call(frm, "InsertTrans", "PR");
+            Helpers.Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2031, 1, 15);
+            Helpers.Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2031, 1, 16);
+            Helpers.Call(frm, "InsertTrans", "PR");
             Assert.Equal(3, Serials(grid).Length);
-            Field<DateTimePicker>(frm, "dtDatumObrade").Value = new DateTime(2031, 1, 16);
-            Call(frm, "InsertTrans", "TR");
+            Helpers.Field<DateTimePicker>(frm, "dtDatumObrade").Value = new DateTime(2031, 1, 16);
+            Helpers.Call(frm, "InsertTrans", "TR");
             Assert.Equal(new[] { done }, Serials(grid));
-            Call(frm, "InsertTrans", "PR");
-            Assert.Contains("OD: 15.01.2031 DO 16.01.2031 - TEST D.O.O.", PrintToPdfQueue(Field<PrintDocument>(frm, "printDocument1")));
+            Helpers.Call(frm, "InsertTrans", "PR");
+            Assert.Contains("OD: 15.01.2031 DO 16.01.2031 - TEST D.O.O.", PrintToPdfQueue(Helpers.Field<PrintDocument>(frm, "printDocument1")));
 
-            Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
-            Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Field<Label>(frm, "lblMessage").Text);
+            Helpers.Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
+            Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Helpers.Field<Label>(frm, "lblMessage").Text);
 
-            Call(frm, "InsertTrans", "NE");
-            Call(frm, "btnFiskaliziraj_Click", null, EventArgs.Empty);
+            Helpers.Call(frm, "InsertTrans", "NE");
+            Helpers.Call(frm, "btnFiskaliziraj_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "XCHANGE" + buy + "2031.in", "XCHANGE" + sale + "2031.in", "XCHANGE" + sale + "2031S.in" },
                 Directory.GetFiles(AppState.sInDir).Select(Path.GetFileName).OrderBy(s => s).ToArray());
             Assert.Equal("DXCH" + sale + "15.01.2031T09:30:00S", File.ReadAllText(AppState.sInDir + "/XCHANGE" + sale + "2031S.in").TrimEnd());
@@ -101,17 +91,17 @@ namespace LanneLix.Tests
             PageLayoutSettings.CompanyName = "TEST D.O.O.";    // as the screen that opens the view sets it
             ZakonPranjeNovca frm = new ZakonPranjeNovca();
             frm.Show();
-            Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2032, 3, 1);
-            Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2032, 3, 1);
-            Field<TextBox>(frm, "tbIznos").Text = "10000,00";
-            Call(frm, "btnPrikazi_Click", null, EventArgs.Empty);
+            Helpers.Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2032, 3, 1);
+            Helpers.Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2032, 3, 1);
+            Helpers.Field<TextBox>(frm, "tbIznos").Text = "10000,00";
+            Helpers.Call(frm, "btnPrikazi_Click", null, EventArgs.Empty);
 
             PrintGView view = Application.OpenForms.OfType<PrintGView>().Last();
             Application.DoEvents();
             Assert.Equal(new[] { large }, view.dtp.Rows.Cast<DataRow>().Select(r => (string)r["serijski_broj"]).ToArray());
             Assert.True(view.bLandScape);
             Assert.Equal(PageLayoutSettings.CompanyName, view.sFirma);
-            string printed = PrintToPdfQueue(Field<PrintDocument>(view, "printDocument1"));
+            string printed = PrintToPdfQueue(Helpers.Field<PrintDocument>(view, "printDocument1"));
             Assert.Contains("TEST D.O.O.", printed);   // under Mono, libgdiplus prints no text drawn into a rectangle: the grid's cells
             view.Close();
             frm.Close();
