@@ -46,7 +46,7 @@ python3 "$top/stubs/sqlserver/tds_server.py" --port "$sql_port" --db "$run/mjenj
   --init "$top/stubs/sqlserver/schema.sql" "${data[@]}" > "$run/sql.log" 2>&1 &
 pids+=($!)
 "$top/stubs/printer.sh"
-export PATH="$top/stubs/bin:$PATH"
+export PATH="$top/stubs/path:$PATH"
 sleep 1
 
 cd "$run"

@@ -17,6 +17,7 @@ namespace LanneLix.Tests
             AppState.sInDir = root + "/PU-IN";
             AppState.sOutDir = root + "/PU-OUT";
             AppState.sLogDir = root + "/PU-LOG";
+            AppState.bActiv = false;
             foreach (string d in new[] { root + "/app", AppState.sInDir, AppState.sOutDir, AppState.sLogDir })
             {
                 Directory.CreateDirectory(d);

@@ -103,7 +103,7 @@ namespace LanneLix.Tests
             prpar.Printers[4].szNaziv = "PDF";
             WriteReceipt(Jir);
             string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/../../../../stubs/bin") + ":" + path);
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/../../../../stubs/path") + ":" + path);
 
             PrintServices.PrintXchFile();
 
