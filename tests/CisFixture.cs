@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using LanneLix;
 using Xunit;
@@ -81,6 +82,14 @@ namespace LanneLix.Tests
             RegistryConfig.bAutoUpit = false;
             RegistryConfig.dStartOnLine = new DateTime(2013, 1, 1, 7, 0, 0);
             AppState.bActiv = false;
+        }
+
+        // the ZKI of the signed text, computed apart from the program: MD5 of the RSA-SHA1 signature of "FISKAL 1"
+        public string Zki(string zaPotpis)
+        {
+            RSA key = (RSA)new X509Certificate2(Dir + "/client.pfx", "test").PrivateKey;
+            byte[] sig = key.SignData(System.Text.Encoding.ASCII.GetBytes(zaPotpis), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
+            return BitConverter.ToString(MD5.Create().ComputeHash(sig)).Replace("-", "").ToLower();
         }
 
         public void Dispose()

@@ -42,9 +42,7 @@ namespace LanneLix.Tests
 
         private string Zki(string datVrijeme, string broj, string iznos)
         {
-            RSA key = (RSA)new X509Certificate2(cis.Dir + "/client.pfx", "test").PrivateKey;
-            byte[] sig = key.SignData(Encoding.ASCII.GetBytes(CisFixture.Oib + datVrijeme + broj + "MJ1" + "1" + iznos), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
-            return BitConverter.ToString(MD5.Create().ComputeHash(sig)).Replace("-", "").ToLower();
+            return cis.Zki(CisFixture.Oib + datVrijeme + broj + "MJ1" + "1" + iznos);
         }
 
         [Fact]

@@ -37,9 +37,7 @@ namespace LanneLix.Tests
 
         private string ExpectedZki(string oib, string amount)
         {
-            RSA key = (RSA)new X509Certificate2(cis.Dir + "/client.pfx", "test").PrivateKey;
-            byte[] sig = key.SignData(Encoding.ASCII.GetBytes(oib + "10.12.2026 10:15:30" + "15" + "POS1" + "2" + amount), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
-            return BitConverter.ToString(MD5.Create().ComputeHash(sig)).Replace("-", "").ToLower();
+            return cis.Zki(oib + "10.12.2026 10:15:30" + "15" + "POS1" + "2" + amount);
         }
 
         [Fact]
