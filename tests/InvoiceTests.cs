@@ -20,7 +20,7 @@ namespace LanneLix.Tests
             cis.Configure();
         }
 
-        private static string Racun(string oib, string amount)
+        internal static string Racun(string oib, string amount)
         {
             return "D100" + "15".PadRight(20) + "POS1".PadRight(20) + "2\r\n"
                 + "D101" + oib + "1N" + "10.12.2026T10:15:30\r\n"

@@ -21,9 +21,10 @@ namespace LanneLix.Tests
         private static readonly string Zki = "0123456789abcdef0123456789abcdef";
         private static readonly string Jir = "11111111-2222-3333-4444-555555555555";
 
-        public PrintTests()
+        public PrintTests(CisFixture cis)
         {
-            root = Helpers.NewAppDirs();
+            cis.Configure();
+            root = AppState.grandParent;
             prpar.sPrnCfgFile = root + "/app/settings.json";
             prpar.sXchFile = root + "/Xprint.prn";
             prpar.sDestFolder = root + "/pdf";
@@ -40,7 +41,7 @@ namespace LanneLix.Tests
         {
             File.WriteAllText(prpar.sXchFile, string.Join("\n",
                 "TEST D.O.O. MJENJAČNICA", "POTVRDA O OTKUPU", "No.15", "Datum: 10.12.2026 Vrijeme: 09:30",
-                "PROTUVRIJEDNOST (EUR) : 742.50", "ZKI:" + Zki, "JIR:" + jir, "Hvala, čćžšđ") + "\n", Encoding.UTF8);
+                "PROTUVRIJEDNOST (EUR) : 742.50", "ZA ISPLATU: 742.50 EUR", "ZKI:" + Zki, "JIR:" + jir, "Hvala, čćžšđ") + "\n", Encoding.UTF8);
         }
 
         private string PosPrinter(string cp)
@@ -79,6 +80,23 @@ namespace LanneLix.Tests
             Assert.False(File.Exists(prpar.sXchFile));
         }
 
+        [Fact]
+        public void Receipt_ForAPrinterThatCannotBeOpened_IsLetGo_AndInvoicesGoOn()
+        {
+            prpar.Printers[0].szNaziv = root;   // a folder
+            WriteReceipt(Jir);
+            using (ProcessIcon icon = new ProcessIcon())
+            {
+                icon.TwatchEvent(null, null);
+                Assert.False(File.Exists(prpar.sXchFile));
+                Assert.False(AppState.bActiv);
+
+                File.WriteAllText(AppState.sInDir + "/r9.in", InvoiceTests.Racun(CisFixture.Oib, "100.00"), Encoding.ASCII);
+                icon.TwatchEvent(null, null);
+            }
+            Assert.StartsWith("D2000", File.ReadAllText(AppState.sOutDir + "/R9.out"));
+        }
+
         [Theory]
         [InlineData("11111111-2222-3333-4444-555555555555", "https://porezna.gov.hr/rn?jir=11111111-2222-3333-4444-555555555555&datv=20261210_0930&izn=74250")]
         [InlineData("", "https://porezna.gov.hr/rn?zki=0123456789abcdef0123456789abcdef&datv=20261210_0930&izn=74250")]
@@ -101,6 +119,7 @@ namespace LanneLix.Tests
         {
             prpar.Printers[0].szNaziv = "";
             prpar.Printers[4].szNaziv = "PDF";
+            gbool.bIznosDblH = true;
             WriteReceipt(Jir);
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/../../../../stubs/path") + ":" + path);

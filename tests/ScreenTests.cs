@@ -23,7 +23,8 @@ namespace LanneLix.Tests
         // prints on the CUPS queue "PDF" (cups-pdf) and gives the text of the PDF it makes
         private static string PrintToPdfQueue(PrintDocument doc)
         {
-            string dir = Environment.GetEnvironmentVariable("HOME") + "/PDF";
+            Process home = Process.Start(new ProcessStartInfo("sh", "-c \"getent passwd $(id -u) | cut -d: -f6\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            string dir = home.StandardOutput.ReadToEnd().Trim() + "/PDF";   // cups-pdf writes into the account's home from passwd, whatever $HOME is
             Directory.CreateDirectory(dir);
             int before = Directory.GetFiles(dir).Length;
             doc.PrinterSettings.PrinterName = "PDF";
@@ -70,6 +71,7 @@ namespace LanneLix.Tests
             Assert.Equal(new[] { done }, Serials(grid));
             Helpers.Call(frm, "InsertTrans", "PR");
             Assert.Contains("OD: 15.01.2031 DO 16.01.2031 - TEST D.O.O.", PrintToPdfQueue(Helpers.Field<PrintDocument>(frm, "printDocument1")));
+            Assert.Equal(DataGridViewContentAlignment.MiddleRight, grid.Columns["iznos_u_kunama"].InheritedStyle.Alignment);   // printing keeps the columns' own style
 
             Helpers.Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
             Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Helpers.Field<Label>(frm, "lblMessage").Text);

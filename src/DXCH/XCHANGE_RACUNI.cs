@@ -443,7 +443,7 @@ namespace LanneLix
         iTotalWidth = 0;
         foreach (DataGridViewColumn dgvGridCol in DATA_GRID_RACUNI.Columns)
         {
-          dgvGridCol.DefaultCellStyle.ApplyStyle(DATA_GRID_RACUNI.DefaultCellStyle);   // Mono's column InheritedStyle holds only the column's own style
+          if (dgvGridCol.InheritedStyle.Font == null) { dgvGridCol.DefaultCellStyle.Font = DATA_GRID_RACUNI.DefaultCellStyle.Font; }   // Mono leaves the column's inherited font empty
           iTotalWidth += dgvGridCol.Width;
         }
       }

@@ -156,7 +156,7 @@ namespace LanneLix
                 iTotalWidth = 0;
                 foreach (DataGridViewColumn dgGridCol in DATA_GRID_PRN.Columns)
                 {
-                    dgGridCol.DefaultCellStyle.ApplyStyle(DATA_GRID_PRN.DefaultCellStyle);   // Mono's column InheritedStyle holds only the column's own style
+                    if (dgGridCol.InheritedStyle.Font == null) { dgGridCol.DefaultCellStyle.Font = DATA_GRID_PRN.DefaultCellStyle.Font; }   // Mono leaves the column's inherited font empty
                     iTotalWidth += dgGridCol.Width;
                 }
             }

@@ -9,36 +9,22 @@ namespace LanneLix
     // transakcije za period od zadanog iznosa na više (zakon o pranju novca), prikaz i ispis kroz PrintGView
     public class ZakonPranjeNovca : Form
     {
-        private DateTimePicker dtOd = new DateTimePicker();
-        private DateTimePicker dtDo = new DateTimePicker();
-        private TextBox tbIznos = new TextBox();
-        private Button btnPrikazi = new Button();
+        #region Declarations
+        private System.ComponentModel.IContainer components = null;
+        private Label lblOd;
+        private Label lblDo;
+        private Label lblIznos;
+        private DateTimePicker dtOd;
+        private DateTimePicker dtDo;
+        private TextBox tbIznos;
+        private Button btnPrikazi;
+        #endregion
 
         public ZakonPranjeNovca()
         {
-            Text = "Zakon o pranju novca - pregled transakcija";
-            ClientSize = new System.Drawing.Size(420, 110);
-            AddLabel("Od:", 10, 12);
-            AddLabel("Do:", 10, 42);
-            AddLabel("Iznos od:", 10, 72);
-            dtOd.SetBounds(80, 10, 130, 20);
-            dtDo.SetBounds(80, 40, 130, 20);
-            tbIznos.SetBounds(80, 70, 130, 20);
-            dtOd.Format = dtDo.Format = DateTimePickerFormat.Short;
+            InitializeComponent();
             dtOd.Value = dtDo.Value = DateTime.Now.Date;
             tbIznos.Text = PageLayoutSettings.szMaxIznos;
-            btnPrikazi.SetBounds(250, 68, 150, 24);
-            btnPrikazi.Text = "Prikaži";
-            btnPrikazi.Click += new EventHandler(btnPrikazi_Click);
-            Controls.AddRange(new Control[] { dtOd, dtDo, tbIznos, btnPrikazi });
-        }
-
-        private void AddLabel(string sText, int x, int y)
-        {
-            Label lbl = new Label();
-            lbl.Text = sText;
-            lbl.SetBounds(x, y + 2, 65, 20);
-            Controls.Add(lbl);
         }
 
         private void btnPrikazi_Click(object sender, EventArgs e)
@@ -68,5 +54,106 @@ namespace LanneLix
             pv.bLandScape = true;
             pv.Show();
         }
+
+        #region Windows Form Designer generated code
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.lblOd = new Label();
+            this.lblDo = new Label();
+            this.lblIznos = new Label();
+            this.dtOd = new DateTimePicker();
+            this.dtDo = new DateTimePicker();
+            this.tbIznos = new TextBox();
+            this.btnPrikazi = new Button();
+            this.SuspendLayout();
+            // 
+            // lblOd
+            // 
+            this.lblOd.Location = new System.Drawing.Point(10, 14);
+            this.lblOd.Name = "lblOd";
+            this.lblOd.Size = new System.Drawing.Size(65, 20);
+            this.lblOd.TabIndex = 0;
+            this.lblOd.Text = "Od:";
+            // 
+            // lblDo
+            // 
+            this.lblDo.Location = new System.Drawing.Point(10, 44);
+            this.lblDo.Name = "lblDo";
+            this.lblDo.Size = new System.Drawing.Size(65, 20);
+            this.lblDo.TabIndex = 2;
+            this.lblDo.Text = "Do:";
+            // 
+            // lblIznos
+            // 
+            this.lblIznos.Location = new System.Drawing.Point(10, 74);
+            this.lblIznos.Name = "lblIznos";
+            this.lblIznos.Size = new System.Drawing.Size(65, 20);
+            this.lblIznos.TabIndex = 4;
+            this.lblIznos.Text = "Iznos od:";
+            // 
+            // dtOd
+            // 
+            this.dtOd.Format = DateTimePickerFormat.Short;
+            this.dtOd.Location = new System.Drawing.Point(80, 10);
+            this.dtOd.Name = "dtOd";
+            this.dtOd.Size = new System.Drawing.Size(130, 20);
+            this.dtOd.TabIndex = 1;
+            // 
+            // dtDo
+            // 
+            this.dtDo.Format = DateTimePickerFormat.Short;
+            this.dtDo.Location = new System.Drawing.Point(80, 40);
+            this.dtDo.Name = "dtDo";
+            this.dtDo.Size = new System.Drawing.Size(130, 20);
+            this.dtDo.TabIndex = 3;
+            // 
+            // tbIznos
+            // 
+            this.tbIznos.Location = new System.Drawing.Point(80, 70);
+            this.tbIznos.Name = "tbIznos";
+            this.tbIznos.Size = new System.Drawing.Size(130, 20);
+            this.tbIznos.TabIndex = 5;
+            // 
+            // btnPrikazi
+            // 
+            this.btnPrikazi.Location = new System.Drawing.Point(250, 68);
+            this.btnPrikazi.Name = "btnPrikazi";
+            this.btnPrikazi.Size = new System.Drawing.Size(150, 24);
+            this.btnPrikazi.TabIndex = 6;
+            this.btnPrikazi.Text = "Prikaži";
+            this.btnPrikazi.Click += new System.EventHandler(this.btnPrikazi_Click);
+            // 
+            // ZakonPranjeNovca
+            // 
+            this.ClientSize = new System.Drawing.Size(420, 110);
+            this.Controls.Add(this.lblOd);
+            this.Controls.Add(this.dtOd);
+            this.Controls.Add(this.lblDo);
+            this.Controls.Add(this.dtDo);
+            this.Controls.Add(this.lblIznos);
+            this.Controls.Add(this.tbIznos);
+            this.Controls.Add(this.btnPrikazi);
+            this.Name = "ZakonPranjeNovca";
+            this.Text = "Zakon o pranju novca - pregled transakcija";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 
@@ -22,7 +23,7 @@ namespace Printeri.Printer
                 }
                 return true;
             }
-            catch (IOException)
+            catch (Exception)
             {
                 return false;
             }

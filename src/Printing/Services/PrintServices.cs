@@ -109,7 +109,6 @@ namespace Printeri.Services
                         if ((sRedakT.StartsWith("ZA UPLATU") ||
                             sRedakT.StartsWith("ZA ISPLATU")) && gbool.bIznosDblH)
                         {
-                            szRac = sRedakT.Substring(3);
                             oRacRow = new RacunModel();
                             oRacRow.Cmd = "DBLH";
                             oRacRow.Opis = sRedak;
