@@ -28,10 +28,19 @@ cert() {  # name subject
   openssl pkcs12 -export -out "$run/$1.pfx" -inkey "$run/$1.key" -in "$run/$1.cer" -passout pass:lannelix \
     -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1
 }
-[ -f "$run/fiskal.pfx" ] || cert fiskal "/C=HR/L=ZAGREB/O=TEST D.O.O. HR12345678903/CN=FISKAL 1"
+haskey() {  # thumbprint: does Mono's store give the certificate its private key? If not, the certificate leaves the store
+  csharp -e "var s = new System.Security.Cryptography.X509Certificates.X509Store(\"My\", System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser); s.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite); var c = s.Certificates.Find(System.Security.Cryptography.X509Certificates.X509FindType.FindByThumbprint, \"$1\", false)[0]; if (!c.HasPrivateKey) { s.Remove(c); } Environment.Exit(c.HasPrivateKey ? 0 : 1);"
+}
 [ -f "$run/cis.pfx" ] || cert cis "/C=HR/O=FINA/CN=fiskalcistest"
-certmgr -add -c My "$run/fiskal.cer" >/dev/null
-certmgr -importKey -c -p lannelix My "$run/fiskal.pfx" >/dev/null
+while :; do
+  [ -f "$run/fiskal.pfx" ] || cert fiskal "/C=HR/L=ZAGREB/O=TEST D.O.O. HR12345678903/CN=FISKAL 1"
+  certmgr -add -c My "$run/fiskal.cer" >/dev/null
+  certmgr -importKey -c -p lannelix My "$run/fiskal.pfx" >/dev/null
+  thumb=$(openssl x509 -in "$run/fiskal.cer" -noout -fingerprint -sha1 | sed 's/.*=//; s/://g')
+  haskey "$thumb" && break
+  # Mono's store gives some generated keys back to no certificate (one in a hundred or so): make another
+  rm "$run/fiskal.pfx"
+done
 cp "$run/cis.cer" "$app/fiskalcistest.cer"
 
 LANNELIX_SQL_PORT=$sql_port csharp -r:"$app/LanneLix.exe" "$top/stubs/configure.cs"

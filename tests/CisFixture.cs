@@ -49,6 +49,20 @@ namespace LanneLix.Tests
             {
                 Run("certmgr", "-add -c My " + p + ".cer");
                 Run("certmgr", "-importKey -c -p test My " + p + ".pfx");
+                // Mono's store gives some generated keys back to no certificate (one in a hundred or so): make another
+                X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                store.Open(OpenFlags.ReadWrite);
+                X509Certificate2 cert = store.Certificates.Find(X509FindType.FindByThumbprint, new X509Certificate2(p + ".cer").Thumbprint, false)[0];
+                bool hasKey = cert.HasPrivateKey;
+                if (!hasKey)
+                {
+                    store.Remove(cert);
+                }
+                store.Close();
+                if (!hasKey)
+                {
+                    MakeCert(name, subject, toStore);
+                }
             }
         }
 
