@@ -9,7 +9,8 @@ using Xunit;
 namespace LanneLix.Tests
 {
     // the CIS stand-in on 127.0.0.1 with its own certificate, and the program's certificates
-    // ("FISKAL 1" for OIB 12345678903, "FISKAL 2" for OIB 69435151530) in Mono's store, made with openssl
+    // ("FISKAL 1" for OIB 12345678903, "FISKAL 2" for OIB 69435151530) in Mono's store, made with openssl;
+    // "FISKAL 3" for OIB 12345678903 is there without its private key
     public class CisFixture : IDisposable
     {
         public const string Oib = "12345678903";
@@ -34,6 +35,8 @@ namespace LanneLix.Tests
             MakeCert("client", "/C=HR/L=ZAGREB/O=TEST D.O.O. HR" + Oib + "/CN=FISKAL 1", true);
             MakeCert("client2", "/C=HR/L=SPLIT/O=DRUGA D.O.O. HR" + Oib2 + "/CN=FISKAL 2", true);
             MakeCert("service", "/C=HR/O=FINA/CN=fiskalcistest", false);
+            MakeCert("nokey", "/C=HR/L=ZAGREB/O=TEST D.O.O. HR" + Oib + "/CN=FISKAL 3", false);
+            Run("certmgr", "-add -c My " + Dir + "/nokey.cer");
 
             int port = 40000 + new Random().Next(20000);
             Url = "http://127.0.0.1:" + port + "/FiskalizacijaServiceTest";

@@ -87,6 +87,28 @@ namespace LanneLix.Tests
             Drop("e2", "D150x\r\n");
             Assert.Equal(CisFixture.Oib, RegistryConfig.oib);
             Assert.Equal("FISKAL 1", RegistryConfig.PrivateCertName);
+
+            // with more certificates on, the invoice's D101 comes before D190: the configured ones still come back
+            RegistryConfig.enableMoreCert = "1";
+            Assert.StartsWith("D2000", Drop("c3", Racun(CisFixture.Oib2, "50.00") + "D190" + CisFixture.Oib2 + "FISKAL 2\r\n"));
+            Drop("e3", "D150x\r\n");
+            Assert.Equal(CisFixture.Oib, RegistryConfig.oib);
+            Assert.Equal("FISKAL 1", RegistryConfig.PrivateCertName);
+        }
+
+        [Fact]
+        public void KeyThatCannotSign_NothingIsSent_Answers2WithD960_AndErr()
+        {
+            RegistryConfig.PrivateCertName = "FISKAL 3";
+            string outLine = Drop("k1", Racun(CisFixture.Oib, "10.00"));
+
+            Assert.StartsWith("D2002" + new string(' ', 32), outLine);
+            Assert.Contains("D960", outLine);
+            Assert.True(File.Exists(AppState.sInDir + "/K1.err"));
+
+            Schema.RacunType ra = new Schema.RacunType { Oib = CisFixture.Oib, DatVrijeme = "10.12.2026T10:15:30", IznosUkupno = "1.00", OibOper = "01234567890", ZastKod = new string('a', 32) };
+            ra.BrRac = new Schema.BrojRacunaType { BrOznRac = "1", OznPosPr = "P", OznNapUr = "1" };
+            Assert.Null(new TlsSoap().PosaljiRacun(ra, "FISKAL 3"));
         }
 
         [Fact]

@@ -214,6 +214,10 @@ namespace LanneLix.Tests
             sb.Clear();
             pr.PrintFinish(s => sb.Append(s));
             Assert.Equal("\u001DV\u0001\u001Bp\0\u001E\u001E", sb.ToString());
+
+            CEscape esc = new CEscape();
+            Assert.Equal("\u001B!\u0039", esc.Set2H2WFontB());      // double height and width, emphasized, font B
+            Assert.Equal("\u001DL\0\0", esc.SetLeftMarginTo0());    // GS L nL nH
         }
     }
 }

@@ -9,9 +9,21 @@ namespace LanneLix.Tests
         [InlineData("7", "7.00")]
         [InlineData(" 1.239 ", "1.23")]
         [InlineData("  ", "")]
+        [InlineData("12.", "12.00")]
         public void StrDec_GivesTwoDecimalsWithAPoint(string input, string expected)
         {
             Assert.Equal(expected, AppUtilities.StrDec(input, 2));
+        }
+
+        [Fact]
+        public void StrToDataTableN_TakesEachDefaultAfterTheColon()
+        {
+            System.Data.DataTable dt = AppUtilities.strToDataTableN("n=I:5,s=S:ab,f=b:,x=S");
+
+            Assert.Equal(5, dt.Columns["n"].DefaultValue);
+            Assert.Equal("ab", dt.Columns["s"].DefaultValue);
+            Assert.Equal(false, dt.Columns["f"].DefaultValue);
+            Assert.Equal("", dt.Columns["x"].DefaultValue);
         }
 
         [Fact]

@@ -124,6 +124,7 @@ namespace LanneLix.Fiscal
             catch (Exception ex)
             {
                 AppUtilities.TrcLogError("D960", "Greška kod potpisivanja XML dokumenta:{0} " + ex.Message);
+                return null;
             }
 
             return dokument;

@@ -50,7 +50,10 @@ namespace LanneLix
             new XmlSerializer(zahtjev.GetType()).Serialize(sw, zahtjev, ns);
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(sw.ToString());
-            potpis.PotpisiXmlDokument(doc, cert);
+            if (potpis.PotpisiXmlDokument(doc, cert) == null)
+            {
+                return null;
+            }
             return Posalji(doc.DocumentElement.OuterXml, true);
         }
 

@@ -200,7 +200,7 @@ namespace Printeri.Printer
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
             sb.Append((char)'!');
-            sb.Append((char)39);
+            sb.Append((char)57);
             return sb.ToString();
         }
 
@@ -218,6 +218,7 @@ namespace Printeri.Printer
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
             sb.Append((char)'L');
+            sb.Append((char)0);
             sb.Append((char)0);
             return sb.ToString();
         }

@@ -887,6 +887,18 @@ namespace LanneLix.PopratneFunkcije
                 if (xrac.ZastKod.Length != 32)
                     xrac.ZastKod = ZastitniKodIzracun(rpar.PrivateCertName, stringZaPotpis);
 
+                if (xrac.ZastKod.Length != 32)
+                {
+                    if (File.Exists(rrac.sFileNameErr))
+                        File.Delete(rrac.sFileNameErr);
+
+                    tmpStr = string.Format("2{0,32}{1,36}{2,4}{3}", "", "JIR - Errro", "D960", "Zaštitni kod nije izračunat.");
+                    TrcOutLog("D200", rrac.sFileOut, tmpStr);
+                    if (File.Exists(rrac.sFileOut))
+                        File.Move(rrac.sFilePath, rrac.sFileNameErr);
+                    return;
+                }
+
                 if (DateTime.Now < rpar.dStartOnLine)
                 {
                     TrcOutLog("D200", rrac.sFileOut, "1" + xrac.ZastKod);

@@ -394,8 +394,11 @@ namespace LanneLix.Fiscal
             InvoiceHeader.DatVrijeme = line.Substring(17, 19).Trim();
             if (RegistryConfig.enableMoreCert == "1")
             { 
-                RegistryConfig.PrivateTmpCertName = RegistryConfig.PrivateCertName;
-                RegistryConfig.oibTmp = RegistryConfig.oib;
+                if (RegistryConfig.oibTmp.Length == 0)
+                {
+                    RegistryConfig.PrivateTmpCertName = RegistryConfig.PrivateCertName;
+                    RegistryConfig.oibTmp = RegistryConfig.oib;
+                }
                 RegistryConfig.oib = InvoiceHeader.Oib;
             }
         }
@@ -602,8 +605,11 @@ namespace LanneLix.Fiscal
             {
                 return;
             }
-            RegistryConfig.PrivateTmpCertName = RegistryConfig.PrivateCertName;
-            RegistryConfig.oibTmp = RegistryConfig.oib;
+            if (RegistryConfig.oibTmp.Length == 0)
+            {
+                RegistryConfig.PrivateTmpCertName = RegistryConfig.PrivateCertName;
+                RegistryConfig.oibTmp = RegistryConfig.oib;
+            }
             RegistryConfig.oib = "";
             RegistryConfig.PrivateCertName = "";
             RegistryConfig.oib = line.Substring(4, 11).Trim();
@@ -802,7 +808,10 @@ namespace LanneLix.Fiscal
                 ReceiptFields.NakDost = false;
                 string sZaPotpis = InvoiceHeader.Oib + InvoiceHeader.DatVrijeme.Replace("T", " ") + InvoiceFiles.ReceiptMarkNumber + InvoiceFiles.OznPosPr + InvoiceFiles.DeviceMark + ReceiptFields.IznosUkupno;
                 ReceiptFields.ZastKod = ZastitniKodIzracun(RegistryConfig.PrivateCertName, sZaPotpis);
-                fxch.UpdDataZki(ExchangeSettings.szTrans, ReceiptFields.ZastKod, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, InvoiceFiles.OznPosPr, out sErr);
+                if (ReceiptFields.ZastKod.Length == 32)
+                {
+                    fxch.UpdDataZki(ExchangeSettings.szTrans, ReceiptFields.ZastKod, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, InvoiceFiles.OznPosPr, out sErr);
+                }
             }
             return 0;
         }
@@ -1065,6 +1074,19 @@ namespace LanneLix.Fiscal
             if (ReceiptFields.ZastKod.Length != 32)
             {
                 ReceiptFields.ZastKod = ZastitniKodIzracun(RegistryConfig.PrivateCertName, sZaPotpis);
+                if (ReceiptFields.ZastKod.Length != 32)
+                {
+                    if (File.Exists(InvoiceFiles.sFileNameErr))
+                    {
+                        File.Delete(InvoiceFiles.sFileNameErr);
+                    }
+                    TrcOutLog("D200", InvoiceFiles.sFileOut, string.Format("2{0,32}{1,36}{2,4}{3}", "", "JIR - Errro", "D960", "Zaštitni kod nije izračunat."));
+                    if (File.Exists(InvoiceFiles.sFileOut))
+                    {
+                        File.Move(InvoiceFiles.sFilePath, InvoiceFiles.sFileNameErr);
+                    }
+                    return;
+                }
             }
             if (DateTime.Now < RegistryConfig.dStartOnLine)
             {

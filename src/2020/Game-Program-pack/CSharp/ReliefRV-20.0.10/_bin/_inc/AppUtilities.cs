@@ -268,8 +268,8 @@ namespace LanneLix
 
                 string tmps = anameVal[1].Trim();
                 string dval = "";
-                if (tmps.Length > 1)
-                    dval = tmps.Substring(1, tmps.Length - 1).Trim();
+                if (tmps.Length > 2)
+                    dval = tmps.Substring(2, tmps.Length - 2).Trim();
 
                 if (tmps.Length > 0)
                 {
@@ -563,9 +563,9 @@ namespace LanneLix
             }
             else if (parts.Length == 2)
             {// dec
-                if (parts[1].Length == 1)
+                if (parts[1].Length < 2)
                 {
-                    parts[1] = parts[1] + "0";
+                    parts[1] = parts[1].PadRight(2, '0');
                 }
                 sOut = parts[0] + "." + parts[1].Substring(0, 2);
             }
