@@ -833,7 +833,7 @@ namespace LanneLix
 
 
         //---------------------------------------------------------------------
-        public static void Clear_rpro()
+        public static void ClearBusinessPremises()
         {
             BusinessPremises.Oib = "";
             BusinessPremises.OznakaPoslProstora = "";
@@ -853,7 +853,7 @@ namespace LanneLix
 
 
         //---------------------------------------------------------------------
-        public static void Save_rpro()
+        public static void SaveBusinessPremises()
         {
             RegistryKey rgg = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\RIPOSHR\PUSOAP\VER.01");
             if (rgg != null)
@@ -895,9 +895,9 @@ namespace LanneLix
 
 
         //---------------------------------------------------------------------
-        public static void Get_rpro()
+        public static void GetBusinessPremises()
         {
-            Clear_rpro();
+            ClearBusinessPremises();
 
             RegistryKey rgg = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\RIPOSHR\PUSOAP\VER.01");
             if (rgg != null)
@@ -938,7 +938,7 @@ namespace LanneLix
 
 
         //---------------------------------------------------------------------
-        public static void Clear_rrac()
+        public static void ClearInvoiceMarks()
         {
             InvoiceFiles.ReceiptMarkNumber = "";
             InvoiceFiles.OznPosPr = "";
@@ -952,9 +952,9 @@ namespace LanneLix
 
 
         //---------------------------------------------------------------------
-        public static void Get_rrac()
+        public static void GetInvoiceMarks()
         {
-            Clear_rrac();
+            ClearInvoiceMarks();
 
             RegistryKey rgg = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\RIPOSHR\PUSOAP\VER.01");
             if (rgg != null)
@@ -982,7 +982,7 @@ namespace LanneLix
 
 
         //---------------------------------------------------------------------
-        public static void Save_rrac()
+        public static void SaveInvoiceMarks()
         {
             RegistryKey rgg = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\RIPOSHR\PUSOAP\VER.01");
             if (rgg != null)
@@ -1107,14 +1107,14 @@ namespace LanneLix
             InvoiceHeader.DatVrijeme = "";
             InvoiceHeader.OznSlijed = "";
 
-            xspec.IznosOslobPdvSpecified = false;
-            xspec.VatExemptAmount = "";
+            OptionalAmounts.IznosOslobPdvSpecified = false;
+            OptionalAmounts.VatExemptAmount = "";
 
-            xspec.IznosMarzaSpecified = false;
-            xspec.IznosMarza = "";
+            OptionalAmounts.IznosMarzaSpecified = false;
+            OptionalAmounts.IznosMarza = "";
 
-            xspec.IznosNePodlOporSpecified = false;
-            xspec.IznosNePodlOpor = "";
+            OptionalAmounts.IznosNePodlOporSpecified = false;
+            OptionalAmounts.IznosNePodlOpor = "";
 
             ReceiptFields.IznosUkupno = "";
             ReceiptFields.NacinPlac = "";

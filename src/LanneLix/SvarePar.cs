@@ -196,9 +196,9 @@ namespace LanneLix
         public static string[] Iznos = new string[20];
     }
 
-    public class xopor
+    public class OtherTaxBreakdown
     {
-        public xopor()
+        public OtherTaxBreakdown()
         { }
         public static string[] Names = new string[10];
         public static string[] Stopa = new string[10];
@@ -214,7 +214,7 @@ namespace LanneLix
         public static string[] Iznos = new string[20];
     }
 
-    public static class xspec
+    public static class OptionalAmounts
     {
         public static bool IznosOslobPdvSpecified = false;
         public static string VatExemptAmount = "";

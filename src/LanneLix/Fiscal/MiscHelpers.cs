@@ -467,11 +467,11 @@ namespace LanneLix.Fiscal
                 return;
             }
             AppState.TempValue1 = line.Substring(4, line.Length - 4).Trim();
-            xspec.VatExemptAmount = AppUtilities.StrDec(AppState.TempValue1, 2);
+            OptionalAmounts.VatExemptAmount = AppUtilities.StrDec(AppState.TempValue1, 2);
 
-            if (xspec.VatExemptAmount.Length > 0)
+            if (OptionalAmounts.VatExemptAmount.Length > 0)
             {
-                xspec.IznosOslobPdvSpecified = true;
+                OptionalAmounts.IznosOslobPdvSpecified = true;
             }
 
         }
@@ -483,10 +483,10 @@ namespace LanneLix.Fiscal
                 return;
             }
             AppState.TempValue1 = line.Substring(4, line.Length - 4).Trim();
-            xspec.IznosMarza = AppUtilities.StrDec(AppState.TempValue1, 2);
-            if (xspec.IznosMarza.Length > 0)
+            OptionalAmounts.IznosMarza = AppUtilities.StrDec(AppState.TempValue1, 2);
+            if (OptionalAmounts.IznosMarza.Length > 0)
             {
-                xspec.IznosMarzaSpecified = true;
+                OptionalAmounts.IznosMarzaSpecified = true;
             }
         }
         public static void GetD109(string line) //iznos nije podlon opor /* D109
@@ -498,10 +498,10 @@ namespace LanneLix.Fiscal
                 return;
             }
             AppState.TempValue1 = line.Substring(4, line.Length - 4).Trim();
-            xspec.IznosNePodlOpor = AppUtilities.StrDec(AppState.TempValue1, 2);
-            if (xspec.IznosNePodlOpor.Length > 0)
+            OptionalAmounts.IznosNePodlOpor = AppUtilities.StrDec(AppState.TempValue1, 2);
+            if (OptionalAmounts.IznosNePodlOpor.Length > 0)
             {
-                xspec.IznosNePodlOporSpecified = true;
+                OptionalAmounts.IznosNePodlOporSpecified = true;
             }
         }
         public static void GetD110(string line) //lista B
@@ -557,12 +557,12 @@ namespace LanneLix.Fiscal
                 return;
             }
             AppState.TempValue1 = line.Substring(4, 6).Trim();
-            xopor.Stopa[AppState.OtherTaxCount] = AppUtilities.StrDec(AppState.TempValue1, 2);
+            OtherTaxBreakdown.Stopa[AppState.OtherTaxCount] = AppUtilities.StrDec(AppState.TempValue1, 2);
             AppState.TempValue1 = line.Substring(10, 15).Trim();
-            xopor.Osnovica[AppState.OtherTaxCount] = AppUtilities.StrDec(AppState.TempValue1, 2);
+            OtherTaxBreakdown.Osnovica[AppState.OtherTaxCount] = AppUtilities.StrDec(AppState.TempValue1, 2);
             AppState.TempValue1 = line.Substring(25, 15).Trim();
-            xopor.Iznos[AppState.OtherTaxCount] = AppUtilities.StrDec(AppState.TempValue1, 2);
-            xopor.Names[AppState.OtherTaxCount] = line.Substring(40, line.Length - 40).Trim();
+            OtherTaxBreakdown.Iznos[AppState.OtherTaxCount] = AppUtilities.StrDec(AppState.TempValue1, 2);
+            OtherTaxBreakdown.Names[AppState.OtherTaxCount] = line.Substring(40, line.Length - 40).Trim();
             AppState.OtherTaxCount++;
         }
         public static void GetD114(string line) // D114 lista F - naknada prodavatelju
@@ -787,10 +787,10 @@ namespace LanneLix.Fiscal
             if (ExchangeSettings.bSustavPdv == 1)
             {
                 InvoiceHeader.USustPdv = true;
-                xspec.VatExemptAmount = ReceiptFields.IznosUkupno;
-                if (xspec.VatExemptAmount.Length > 0)
+                OptionalAmounts.VatExemptAmount = ReceiptFields.IznosUkupno;
+                if (OptionalAmounts.VatExemptAmount.Length > 0)
                 {
-                    xspec.IznosOslobPdvSpecified = true;
+                    OptionalAmounts.IznosOslobPdvSpecified = true;
                 }
             }
             else
@@ -824,7 +824,7 @@ namespace LanneLix.Fiscal
             AppState.bDescEcho = false;
             AppState.bDescPProstora = false;
             AppUtilities.ClearRacunParams();
-            AppUtilities.Clear_rpro();
+            AppUtilities.ClearBusinessPremises();
             if (RegistryConfig.oibTmp.Length > 0)
             {
                 RegistryConfig.PrivateCertName = RegistryConfig.PrivateTmpCertName;
@@ -1164,32 +1164,32 @@ namespace LanneLix.Fiscal
                 for (int i = 0; i < AppState.OtherTaxCount; i++)
                 {
                     LanneLix.Schema.PorezOstaloType porez = new LanneLix.Schema.PorezOstaloType();
-                    porez.Naziv = xopor.Names[i];
-                    porez.Stopa = xopor.Stopa[i];
-                    porez.Osnovica = xopor.Osnovica[i];
-                    porez.Iznos = xopor.Iznos[i];
+                    porez.Naziv = OtherTaxBreakdown.Names[i];
+                    porez.Stopa = OtherTaxBreakdown.Stopa[i];
+                    porez.Osnovica = OtherTaxBreakdown.Osnovica[i];
+                    porez.Iznos = OtherTaxBreakdown.Iznos[i];
                     ost.Porez.Add(porez);
                     ra.OstaliPor = ost;
                 }
             }
 
             //***   IPOR     ***
-            if (xspec.IznosOslobPdvSpecified)
+            if (OptionalAmounts.IznosOslobPdvSpecified)
             {
                 ra.IznosOslobPdvSpecified = true;
-                ra.IznosOslobPdv = xspec.VatExemptAmount;
+                ra.IznosOslobPdv = OptionalAmounts.VatExemptAmount;
             }
 
-            if (xspec.IznosMarzaSpecified)
+            if (OptionalAmounts.IznosMarzaSpecified)
             {
                 ra.IznosMarzaSpecified = true;
-                ra.IznosMarza = xspec.IznosMarza;
+                ra.IznosMarza = OptionalAmounts.IznosMarza;
             }
 
-            if (xspec.IznosNePodlOporSpecified)
+            if (OptionalAmounts.IznosNePodlOporSpecified)
             {
                 ra.IznosNePodlOporSpecified = true;
-                ra.IznosNePodlOpor = xspec.IznosNePodlOpor;
+                ra.IznosNePodlOpor = OptionalAmounts.IznosNePodlOpor;
             }
 
             if (AppState.FeeCount > 0)
@@ -1551,7 +1551,7 @@ namespace LanneLix.Fiscal
                         BusinessPremises.IdPrijavePP = XmlCursor.sMid;
                         BusinessPremises.PrijavaProslaOk = "Je prošla ok";
                         SavePrijavaPpToFile();
-                        AppUtilities.Save_rpro();
+                        AppUtilities.SaveBusinessPremises();
                         TrcLog("D801", xmlrac.InnerXml);
                         string sPor = "";
                         if (BusinessPremises.OznakaZatvaranja == "Z") 
