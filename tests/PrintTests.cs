@@ -25,21 +25,21 @@ namespace LanneLix.Tests
         {
             cis.Configure();
             root = AppState.grandParent;
-            prpar.sPrnCfgFile = root + "/app/settings.json";
-            prpar.sXchFile = root + "/Xprint.prn";
-            prpar.sDestFolder = root + "/pdf";
-            Directory.CreateDirectory(prpar.sDestFolder);
-            Directory.CreateDirectory(prpar.sQrFolder);
+            PrinterParams.sPrnCfgFile = root + "/app/settings.json";
+            PrinterParams.sXchFile = root + "/Xprint.prn";
+            PrinterParams.sDestFolder = root + "/pdf";
+            Directory.CreateDirectory(PrinterParams.sDestFolder);
+            Directory.CreateDirectory(PrinterParams.sQrFolder);
             new InitServices().InitAllPrn();
-            gbool.bGraficQR = true;
-            gbool.bDrawerPIN2 = false;
-            gbool.bDirektA4 = false;
-            gbool.CutPaper = true;
+            PrintOptions.bGraficQR = true;
+            PrintOptions.bDrawerPIN2 = false;
+            PrintOptions.bDirektA4 = false;
+            PrintOptions.CutPaper = true;
         }
 
         private void WriteReceipt(string jir)
         {
-            File.WriteAllText(prpar.sXchFile, string.Join("\n",
+            File.WriteAllText(PrinterParams.sXchFile, string.Join("\n",
                 "TEST D.O.O. MJENJAČNICA", "POTVRDA O OTKUPU", "No.15", "Datum: 10.12.2026 Vrijeme: 09:30",
                 "PROTUVRIJEDNOST (EUR) : 742.50", "ZA ISPLATU: 742.50 EUR", "ZKI:" + Zki, "JIR:" + jir, "Hvala, čćžšđ") + "\n", Encoding.UTF8);
         }
@@ -47,7 +47,7 @@ namespace LanneLix.Tests
         private string PosPrinter(string cp)
         {
             string dev = root + "/pos.prn";
-            prpar.Printers[0] = new PrinterModel(1, dev, "Epson TM-T88", cp, "FILE", true, true, 0, 4, 0, 1, 0, 0, false, false);
+            PrinterParams.Printers[0] = new PrinterModel(1, dev, "Epson TM-T88", cp, "FILE", true, true, 0, 4, 0, 1, 0, 0, false, false);
             return dev;
         }
 
@@ -77,18 +77,18 @@ namespace LanneLix.Tests
             Assert.True(IndexOf(output, new byte[] { 0x1B, 0x2A, 33 }) > 0);          // QR as a bit image
             Assert.True(IndexOf(output, new byte[] { 0x1D, 0x56, 0x01 }) > 0);        // cut
             Assert.True(IndexOf(output, new byte[] { 0x1B, 0x70, 0x01, 30, 30 }) > 0); // drawer, pin 5
-            Assert.False(File.Exists(prpar.sXchFile));
+            Assert.False(File.Exists(PrinterParams.sXchFile));
         }
 
         [Fact]
         public void Receipt_ForAPrinterThatCannotBeOpened_IsLetGo_AndInvoicesGoOn()
         {
-            prpar.Printers[0].szNaziv = root;   // a folder
+            PrinterParams.Printers[0].szNaziv = root;   // a folder
             WriteReceipt(Jir);
             using (ProcessIcon icon = new ProcessIcon())
             {
                 icon.TwatchEvent(null, null);
-                Assert.False(File.Exists(prpar.sXchFile));
+                Assert.False(File.Exists(PrinterParams.sXchFile));
                 Assert.False(AppState.bActiv);
 
                 File.WriteAllText(AppState.sInDir + "/r9.in", InvoiceTests.Racun(CisFixture.Oib, "100.00"), Encoding.ASCII);
@@ -103,7 +103,7 @@ namespace LanneLix.Tests
         public void Receipt_EpsonQr_CarriesTheJirOrZki_DateAndAmount(string jir, string link)
         {
             string dev = PosPrinter("1250->852");
-            gbool.bGraficQR = false;
+            PrintOptions.bGraficQR = false;
             WriteReceipt(jir);
 
             PrintServices.PrintXchFile();
@@ -117,9 +117,9 @@ namespace LanneLix.Tests
         [Fact]
         public void Receipt_AsPdf_ForPrinter5_WithItsTextAndQr()
         {
-            prpar.Printers[0].szNaziv = "";
-            prpar.Printers[4].szNaziv = "PDF";
-            gbool.bIznosDblH = true;
+            PrinterParams.Printers[0].szNaziv = "";
+            PrinterParams.Printers[4].szNaziv = "PDF";
+            PrintOptions.bIznosDblH = true;
             WriteReceipt(Jir);
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/../../../../stubs/path") + ":" + path);
@@ -127,7 +127,7 @@ namespace LanneLix.Tests
             PrintServices.PrintXchFile();
 
             Environment.SetEnvironmentVariable("PATH", path);
-            string pdf = prpar.sDestFolder + "/15.PDF";
+            string pdf = PrinterParams.sDestFolder + "/15.PDF";
             Process p = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
             string text = p.StandardOutput.ReadToEnd();
             Assert.Contains("POTVRDA O OTKUPU", text);
@@ -147,13 +147,13 @@ namespace LanneLix.Tests
             Helpers.Field<ComboBox>(frm, "cb_driver").SelectedIndex = 1;
             Helpers.Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
             frm.Close();
-            prpar.Printers = null;
+            PrinterParams.Printers = null;
 
             new InitServices().InitAllPrn();
 
-            Assert.Equal("/dev/usb/lp0", prpar.Printers[0].szNaziv);
-            Assert.Equal("1250->csdz", prpar.Printers[0].szKodnaStrana);
-            Assert.Equal("STAR KITCHEN", prpar.Printers[0].szDriver);
+            Assert.Equal("/dev/usb/lp0", PrinterParams.Printers[0].szNaziv);
+            Assert.Equal("1250->csdz", PrinterParams.Printers[0].szKodnaStrana);
+            Assert.Equal("STAR KITCHEN", PrinterParams.Printers[0].szDriver);
         }
 
         [Fact]
@@ -168,16 +168,16 @@ namespace LanneLix.Tests
             }
             Helpers.Field<ComboBox>(frm, "cmbLevel").Text = "Q";
             Helpers.Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
-            gbool.bDrawerPIN2 = gbool.bIznosDblH = gbool.bAddEmptyRow = false;
-            gbool.bGraficQR = true;
-            gbool.iLevel = 0;
+            PrintOptions.bDrawerPIN2 = PrintOptions.bIznosDblH = PrintOptions.bAddEmptyRow = false;
+            PrintOptions.bGraficQR = true;
+            PrintOptions.iLevel = 0;
 
             AppUtilities.GetExtReg();
             new InitServices().InitAllPrn();
 
-            Assert.True(gbool.bDrawerPIN2 && gbool.bIznosDblH && gbool.bAddEmptyRow);
-            Assert.False(gbool.bGraficQR);
-            Assert.Equal(2, gbool.iLevel);
+            Assert.True(PrintOptions.bDrawerPIN2 && PrintOptions.bIznosDblH && PrintOptions.bAddEmptyRow);
+            Assert.False(PrintOptions.bGraficQR);
+            Assert.Equal(2, PrintOptions.iLevel);
         }
 
         [Theory]
@@ -200,14 +200,14 @@ namespace LanneLix.Tests
         public void PrinterModel_TitleAndDoubleHeightLines_CutAndDrawer()
         {
             PrinterModel pr = new PrinterModel(1, "x", "Epson TM-T88", "1250->852", "FILE", true, true, 2, 4, 0, 1, 0, 0, true, false);
-            gbool.bDoubleHight = false;
+            PrintOptions.bDoubleHight = false;
             Assert.Equal("  \u001BE\u0001No.15\u001BE\0\u001D!\0", pr.PrintTitle("No.15"));
-            gbool.bDoubleHight = true;
+            PrintOptions.bDoubleHight = true;
             Assert.Equal("  \u001B!\u0010\u001BE\u0001No.15\u001BE\0\u001D!\0", pr.PrintTitle("No.15"));
             Assert.Equal("  \u001B!\u0010ZA ISPLATU\u001D!\0", pr.PrintTextDH("ZA ISPLATU"));
 
             StringBuilder sb = new StringBuilder();
-            gbool.bDrawerPIN2 = true;
+            PrintOptions.bDrawerPIN2 = true;
             pr.PrintFinish(s => sb.Append(s));
             Assert.Equal("\u001Bp\0\u001E\u001E", sb.ToString());          // cut disabled, drawer pin 2
             pr.bDisableCut1 = false;

@@ -12,16 +12,16 @@ namespace LanneLix.Tests
         public void InitAllPrn_WritesSevenPrintersAndReadsThemBack()
         {
             string root = Helpers.NewAppDirs();
-            prpar.sPrnCfgFile = root + "/app/settings.json";
+            PrinterParams.sPrnCfgFile = root + "/app/settings.json";
 
             new InitServices().InitAllPrn();
 
-            Assert.True(File.Exists(prpar.sPrnCfgFile));
-            Assert.Equal(7, prpar.Printers.Length);
-            Assert.Equal(1, prpar.Printers[0].iPosition);
-            Assert.Equal(7, prpar.Printers[6].iPosition);
-            Assert.Equal("852", prpar.Printers[0].szKodnaStrana);
-            Assert.Equal("EPSON TM-88", prpar.Printers[4].szDriver);
+            Assert.True(File.Exists(PrinterParams.sPrnCfgFile));
+            Assert.Equal(7, PrinterParams.Printers.Length);
+            Assert.Equal(1, PrinterParams.Printers[0].iPosition);
+            Assert.Equal(7, PrinterParams.Printers[6].iPosition);
+            Assert.Equal("852", PrinterParams.Printers[0].szKodnaStrana);
+            Assert.Equal("EPSON TM-88", PrinterParams.Printers[4].szDriver);
         }
 
         [Fact]

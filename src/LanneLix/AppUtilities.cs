@@ -1288,22 +1288,22 @@ namespace LanneLix
                 int iBlagjina = (int)rgg.GetValue("Blagajna", 1);
                 PageLayoutSettings.MkdCode = iBlagjina.ToString();
 
-                Printeri.gbool.bKuhProred = ((string)rgg.GetValue("bProred", "0")) == "0" ? false : true;
-                Printeri.gbool.bDoubleHight = ((string)rgg.GetValue("bDoubleHight", "0")) == "0" ? false : true;
-                Printeri.gbool.bDrawerPIN2 = ((string)rgg.GetValue("bDrawerPIN2", "0")) == "0" ? false : true;
-                Printeri.gbool.bDirektA4 = ((string)rgg.GetValue("bDirektA4", "0")) == "0" ? false : true;
-                Printeri.gbool.bRightSideQR = ((string)rgg.GetValue("bRightSideQR", "1")) == "0" ? false : true;
-                Printeri.gbool.bGraficQR = ((string)rgg.GetValue("bGraficQR", "0")) == "0" ? false : true;
+                Printeri.PrintOptions.bKuhProred = ((string)rgg.GetValue("bProred", "0")) == "0" ? false : true;
+                Printeri.PrintOptions.bDoubleHight = ((string)rgg.GetValue("bDoubleHight", "0")) == "0" ? false : true;
+                Printeri.PrintOptions.bDrawerPIN2 = ((string)rgg.GetValue("bDrawerPIN2", "0")) == "0" ? false : true;
+                Printeri.PrintOptions.bDirektA4 = ((string)rgg.GetValue("bDirektA4", "0")) == "0" ? false : true;
+                Printeri.PrintOptions.bRightSideQR = ((string)rgg.GetValue("bRightSideQR", "1")) == "0" ? false : true;
+                Printeri.PrintOptions.bGraficQR = ((string)rgg.GetValue("bGraficQR", "0")) == "0" ? false : true;
 
 
                 string sL = (string)rgg.GetValue("sLevel", "M");
-                Printeri.gbool.iLevel = (sL == "L") ? 0 : (sL == "M") ? 1 : (sL == "Q") ? 2 : 3;
+                Printeri.PrintOptions.iLevel = (sL == "L") ? 0 : (sL == "M") ? 1 : (sL == "Q") ? 2 : 3;
 
                 string sPMult = (string)rgg.GetValue("dPrinterMult", "200"); ;
-                Printeri.gbool.dPrinterMult = 260;
-                double.TryParse(sPMult, out Printeri.gbool.dPrinterMult);
+                Printeri.PrintOptions.dPrinterMult = 260;
+                double.TryParse(sPMult, out Printeri.PrintOptions.dPrinterMult);
 
-                int.TryParse(((string)rgg.GetValue("iLineSpace", "0")), out Printeri.gbool.iLineSpace);
+                int.TryParse(((string)rgg.GetValue("iLineSpace", "0")), out Printeri.PrintOptions.iLineSpace);
 
                 rgg.Close();
             }

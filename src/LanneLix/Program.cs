@@ -16,7 +16,7 @@ namespace LanneLix
         static void Main() 
         { 
             string sApplPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            prpar.sPrnCfgFile = sApplPath + "/settings.json";
+            PrinterParams.sPrnCfgFile = sApplPath + "/settings.json";
             
             RegistryConfig.AssemblyProduct = AppUtilities.GetAssembProduct();
             RegistryConfig.AssemblyVersion = AppUtilities.GetAssembVer();
@@ -25,7 +25,7 @@ namespace LanneLix
             AppState.sInDir = AppState.grandParent + "/PU-IN";
             AppState.sOutDir = AppState.grandParent + "/PU-OUT";
             AppState.sLogDir = AppState.grandParent + "/PU-LOG";
-            prpar.sDirApp = sApplPath;
+            PrinterParams.sDirApp = sApplPath;
 
             AppUtilities.DelRenamedFiles(sApplPath);
 
@@ -41,17 +41,17 @@ namespace LanneLix
             {
                 Directory.CreateDirectory(AppState.sLogDir);
             }
-            if (!Directory.Exists(prpar.sDestFolder))
+            if (!Directory.Exists(PrinterParams.sDestFolder))
             {
-                Directory.CreateDirectory(prpar.sDestFolder);
+                Directory.CreateDirectory(PrinterParams.sDestFolder);
             }
-            if (!Directory.Exists(prpar.sQrFolder))
+            if (!Directory.Exists(PrinterParams.sQrFolder))
             {
-                Directory.CreateDirectory(prpar.sQrFolder);
+                Directory.CreateDirectory(PrinterParams.sQrFolder);
             }
 
             string[] imgL;
-            imgL = Directory.GetFiles(prpar.sQrFolder, "*.bmp");
+            imgL = Directory.GetFiles(PrinterParams.sQrFolder, "*.bmp");
             foreach (string fileIn in imgL)
             {
                 File.Delete(fileIn);

@@ -335,7 +335,7 @@ namespace LanneLix
         iFirac = int.Parse(row["firac"].ToString());
         iFsRac = int.Parse(row["fisrac"].ToString());
 
-        sPrefix = fxch.Left(serijski_broj, 2);
+        sPrefix = ExchangeTransactions.Left(serijski_broj, 2);
         if (sPrefix != "O0" && sPrefix != "P0")
         {
           lblMessage.Text = "ERROR - samo transakcije otkupa i prodaje: " + serijski_broj;
@@ -375,14 +375,14 @@ namespace LanneLix
         {
           if (iFirac > 0 && (iFStatus > -1 && iFStatus < 4))
           {
-            fxch.TrcLogIn("DXCH", serijski_broj + sY, serijski_broj + datum_i_vrijeme_transakcije);
+            ExchangeTransactions.TrcLogIn("DXCH", serijski_broj + sY, serijski_broj + datum_i_vrijeme_transakcije);
             lblMessage.Text = "OK - create zahtjev za fiskalizaciju: XCHANGE" + serijski_broj + sY + ".in";
             lblMessage.Refresh();
             Thread.Sleep(100);
           }
           if (iFsRac > 0 && sType == "S" && iFsStatus < 4)
           {
-            fxch.TrcLogIn("DXCH", serijski_broj + sY + "S", serijski_broj + datum_i_vrijeme_transakcije + "S");
+            ExchangeTransactions.TrcLogIn("DXCH", serijski_broj + sY + "S", serijski_broj + datum_i_vrijeme_transakcije + "S");
             lblMessage.Text = "OK - create zahtjev storna za fiskalizaciju: XCHANGE" + serijski_broj + sY + "S.in";
             lblMessage.Refresh();
             Thread.Sleep(100);

@@ -9,21 +9,21 @@ namespace Printeri {
         }
 
         private void GLOBAL_PARAMS_Load(object sender, EventArgs e) {
-            if(gbool.bKuhProred) {
+            if(PrintOptions.bKuhProred) {
                 chkProred.Checked = true;
             }
             else {
                 chkProred.Checked = false;
             }
 
-            if(gbool.bDoubleHight) {
+            if(PrintOptions.bDoubleHight) {
                 chkDoubleHight.Checked = true;
             }
             else {
                 chkDoubleHight.Checked = false;
             }
 
-            if (gbool.bIznosDblH)
+            if (PrintOptions.bIznosDblH)
             {
                 chkIznosDBLH.Checked = true;
             }
@@ -32,45 +32,45 @@ namespace Printeri {
                 chkIznosDBLH.Checked = false;
             }
 
-            if (gbool.bDrawerPIN2) {
+            if (PrintOptions.bDrawerPIN2) {
                 chkDrawerPin2.Checked = true;
             }
             else {
                 chkDrawerPin2.Checked = false;
             }
 
-            if(gbool.bAddEmptyRow) {
+            if(PrintOptions.bAddEmptyRow) {
                 chkAddRow.Checked = true;
             }
             else {
                 chkAddRow.Checked = false;
             }
 
-            if(gbool.bDirektA4) {
+            if(PrintOptions.bDirektA4) {
                 chkDirektA4.Checked = true;
             }
             else {
                 chkDirektA4.Checked = false;
             }
 
-            if(gbool.bGraficQR) {
+            if(PrintOptions.bGraficQR) {
                 chkGraficQR.Checked = true;
             }
             else {
                 chkGraficQR.Checked = false;
             }
 
-            if(gbool.bRightSideQR) {
+            if(PrintOptions.bRightSideQR) {
                 chkQrSide.Checked = true;
             }
             else {
                 chkQrSide.Checked = false;
             }
 
-            cmbLevel.Text = (gbool.iLevel == 0) ? "L" : (gbool.iLevel == 1) ? "M" : (gbool.iLevel == 2) ? "Q" : "H";
-            numMultpleSize.Value = (decimal)gbool.dPrinterMult;
-            gbool.iLineSpace = 0;
-            numLineSpace.Value = (decimal)gbool.iLineSpace;
+            cmbLevel.Text = (PrintOptions.iLevel == 0) ? "L" : (PrintOptions.iLevel == 1) ? "M" : (PrintOptions.iLevel == 2) ? "Q" : "H";
+            numMultpleSize.Value = (decimal)PrintOptions.dPrinterMult;
+            PrintOptions.iLineSpace = 0;
+            numLineSpace.Value = (decimal)PrintOptions.iLineSpace;
         }
 
         private void btn_odustani_Click(object sender, EventArgs e) {
@@ -79,32 +79,32 @@ namespace Printeri {
 
         private void btn_spremi_Click(object sender, EventArgs e) {
             // pokupi postave i zapisi u Registri i u aktivne postavke
-            gbool.bKuhProred = chkProred.Checked;
-            gbool.bDoubleHight = chkDoubleHight.Checked;
-            gbool.bIznosDblH = chkIznosDBLH.Checked;
-            gbool.bDrawerPIN2 = chkDrawerPin2.Checked;
-            gbool.bAddEmptyRow = chkAddRow.Checked;
-            gbool.bDirektA4 = chkDirektA4.Checked;
-            gbool.bGraficQR = chkGraficQR.Checked;
-            gbool.bRightSideQR = chkQrSide.Checked;
+            PrintOptions.bKuhProred = chkProred.Checked;
+            PrintOptions.bDoubleHight = chkDoubleHight.Checked;
+            PrintOptions.bIznosDblH = chkIznosDBLH.Checked;
+            PrintOptions.bDrawerPIN2 = chkDrawerPin2.Checked;
+            PrintOptions.bAddEmptyRow = chkAddRow.Checked;
+            PrintOptions.bDirektA4 = chkDirektA4.Checked;
+            PrintOptions.bGraficQR = chkGraficQR.Checked;
+            PrintOptions.bRightSideQR = chkQrSide.Checked;
             string sLevel = cmbLevel.Text;
-            gbool.iLevel = (sLevel == "L") ? 0 : (sLevel == "M") ? 1 : (sLevel == "Q") ? 2 : 3;
-            gbool.dPrinterMult = (double)numMultpleSize.Value;
-            gbool.iLineSpace = 0;
+            PrintOptions.iLevel = (sLevel == "L") ? 0 : (sLevel == "M") ? 1 : (sLevel == "Q") ? 2 : 3;
+            PrintOptions.dPrinterMult = (double)numMultpleSize.Value;
+            PrintOptions.iLineSpace = 0;
 
             RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\SELDARA\Xchange\Params", true);
             if(key != null) {
-                key.SetValue("bProred", (gbool.bKuhProred) ? "1" : "0");
-                key.SetValue("bDoubleHight", (gbool.bDoubleHight) ? "1" : "0");
-                key.SetValue("bIznosDblH", (gbool.bIznosDblH) ? "1" : "0");
-                key.SetValue("bDrawerPIN2", (gbool.bDrawerPIN2) ? "1" : "0");
-                key.SetValue("bAddEmptyRow", (gbool.bAddEmptyRow) ? "1" : "0");
-                key.SetValue("bDirektA4", (gbool.bDirektA4) ? "1" : "0");
-                key.SetValue("bGraficQR", (gbool.bGraficQR) ? "1" : "0");
-                key.SetValue("bRightSideQR", (gbool.bRightSideQR) ? "1" : "0");
+                key.SetValue("bProred", (PrintOptions.bKuhProred) ? "1" : "0");
+                key.SetValue("bDoubleHight", (PrintOptions.bDoubleHight) ? "1" : "0");
+                key.SetValue("bIznosDblH", (PrintOptions.bIznosDblH) ? "1" : "0");
+                key.SetValue("bDrawerPIN2", (PrintOptions.bDrawerPIN2) ? "1" : "0");
+                key.SetValue("bAddEmptyRow", (PrintOptions.bAddEmptyRow) ? "1" : "0");
+                key.SetValue("bDirektA4", (PrintOptions.bDirektA4) ? "1" : "0");
+                key.SetValue("bGraficQR", (PrintOptions.bGraficQR) ? "1" : "0");
+                key.SetValue("bRightSideQR", (PrintOptions.bRightSideQR) ? "1" : "0");
                 key.SetValue("sLevel", sLevel);
-                key.SetValue("dPrinterMult", gbool.dPrinterMult.ToString());
-                key.SetValue("iLineSpace", gbool.iLineSpace.ToString());
+                key.SetValue("dPrinterMult", PrintOptions.dPrinterMult.ToString());
+                key.SetValue("iLineSpace", PrintOptions.iLineSpace.ToString());
                 key.Close();
             }
             Close();

@@ -12,7 +12,7 @@ namespace Printeri
         {
             var threshold = 127;
             var index = 0;
-            double multiplier = gbool.dPrinterMult / bmp.Width;
+            double multiplier = PrintOptions.dPrinterMult / bmp.Width;
             int newHeight = (int)(bmp.Height * multiplier);
             int newWidth = (int)(bmp.Width * multiplier);
             var dots = new System.Collections.BitArray(newWidth * newHeight);

@@ -19,35 +19,35 @@ namespace Printeri
         public void InitAllPrn()
         {
             LoadAndrRegBool();
-            if (!File.Exists(prpar.sPrnCfgFile))
+            if (!File.Exists(PrinterParams.sPrnCfgFile))
             {
                 CreateManualParams();
             }
             if (!LoadManualParams())
             {
-                System.Windows.Forms.MessageBox.Show("Error LoadManualParams " + prpar.sPrnCfgFile);
+                System.Windows.Forms.MessageBox.Show("Error LoadManualParams " + PrinterParams.sPrnCfgFile);
             }
         }
 
         public bool LoadManualParams()
         {
-            if (!File.Exists(prpar.sPrnCfgFile)) return false;
-            StreamReader myFileR2 = new StreamReader(prpar.sPrnCfgFile);
+            if (!File.Exists(PrinterParams.sPrnCfgFile)) return false;
+            StreamReader myFileR2 = new StreamReader(PrinterParams.sPrnCfgFile);
             string szjson = myFileR2.ReadToEnd();
             myFileR2.Close();
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             BaseSettingsModel tempParam = serializer.Deserialize<BaseSettingsModel>(szjson);
 
-            prpar.Printers = new PrinterModel[7];
+            PrinterParams.Printers = new PrinterModel[7];
             for (int i = 0; i <= 6; i++)
             {
                 if (tempParam.Printers[i] == null)
                 {
-                    prpar.Printers[i] = null;
+                    PrinterParams.Printers[i] = null;
                 }
                 else
                 {
-                    prpar.Printers[i] = new PrinterModel(tempParam.Printers[i].iPosition,
+                    PrinterParams.Printers[i] = new PrinterModel(tempParam.Printers[i].iPosition,
                         tempParam.Printers[i].szNaziv, tempParam.Printers[i].szDriver,
                         tempParam.Printers[i].szKodnaStrana, tempParam.Printers[i].szPort,
                         tempParam.Printers[i].bUpperHeader,
@@ -80,8 +80,8 @@ namespace Printeri
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             string szjson = serializer.Serialize(rootData);
-            File.WriteAllText(prpar.sPrnCfgFile, szjson);
-            if (File.Exists(prpar.sPrnCfgFile))
+            File.WriteAllText(PrinterParams.sPrnCfgFile, szjson);
+            if (File.Exists(PrinterParams.sPrnCfgFile))
             {
                 return true;
             }
@@ -90,26 +90,26 @@ namespace Printeri
 
         public bool LoadManualPrinterParams()
         {
-            if (!File.Exists(prpar.sPrnCfgFile))
+            if (!File.Exists(PrinterParams.sPrnCfgFile))
             {
                 CreateManualParams();
             }
-            StreamReader myFileR2 = new StreamReader(prpar.sPrnCfgFile);
+            StreamReader myFileR2 = new StreamReader(PrinterParams.sPrnCfgFile);
             string szjson = myFileR2.ReadToEnd();
             myFileR2.Close();
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             BaseSettingsModel tempParam = serializer.Deserialize<BaseSettingsModel>(szjson);
 
-            prpar.Printers = new PrinterModel[7];
+            PrinterParams.Printers = new PrinterModel[7];
             for (int i = 0; i <= 6; i++)
             {
                 if (tempParam.Printers[i] == null)
                 {
-                    prpar.Printers[i] = null;
+                    PrinterParams.Printers[i] = null;
                 }
                 else
                 {
-                    prpar.Printers[i] = new PrinterModel(tempParam.Printers[i].iPosition,
+                    PrinterParams.Printers[i] = new PrinterModel(tempParam.Printers[i].iPosition,
                         tempParam.Printers[i].szNaziv, tempParam.Printers[i].szDriver,
                         tempParam.Printers[i].szKodnaStrana, tempParam.Printers[i].szPort,
                         tempParam.Printers[i].bUpperHeader,
@@ -125,11 +125,11 @@ namespace Printeri
         private void LoadAndrRegBool()
         {
             OpenRegistry(AndrRegBoolPath);
-            gbool.bKuhProred = (string)registry.GetValue("bProred", "0") == "0" ? false : true;
-            gbool.bDoubleHight = (string)registry.GetValue("bDoubleHight", "1") == "0" ? false : true;
-            gbool.bDrawerPIN2 = (string)registry.GetValue("bDrawerPIN2", "0") == "0" ? false : true;
-            gbool.bAddEmptyRow = (string)registry.GetValue("bAddEmptyRow", "0") == "0" ? false : true;
-            gbool.bIznosDblH = (string)registry.GetValue("bIznosDblH", "0") == "0" ? false : true;
+            PrintOptions.bKuhProred = (string)registry.GetValue("bProred", "0") == "0" ? false : true;
+            PrintOptions.bDoubleHight = (string)registry.GetValue("bDoubleHight", "1") == "0" ? false : true;
+            PrintOptions.bDrawerPIN2 = (string)registry.GetValue("bDrawerPIN2", "0") == "0" ? false : true;
+            PrintOptions.bAddEmptyRow = (string)registry.GetValue("bAddEmptyRow", "0") == "0" ? false : true;
+            PrintOptions.bIznosDblH = (string)registry.GetValue("bIznosDblH", "0") == "0" ? false : true;
         }
 
         private void OpenRegistry(string regPath)
@@ -150,11 +150,11 @@ namespace Printeri
         {
             BaseSettingsModel rootData = new BaseSettingsModel();
             rootData.ManualSettings = true;
-            rootData.Printers = prpar.Printers;
+            rootData.Printers = PrinterParams.Printers;
 
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             String szjson = serializer.Serialize(rootData);
-            File.WriteAllText(prpar.sPrnCfgFile, szjson);
+            File.WriteAllText(PrinterParams.sPrnCfgFile, szjson);
         }
 
     }

@@ -41,7 +41,7 @@ namespace Printeri
             SetDfltParams();
 
             PrinterModel pm = new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text, cb_driver.SelectedItem.ToString(), cb_code.SelectedItem.ToString(), tb_printer_port.Text, cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false);
-            prpar.Printers[pm.iPosition] = pm;
+            PrinterParams.Printers[pm.iPosition] = pm;
 
             InitServices.SaveSettings();
         }
@@ -118,7 +118,7 @@ namespace Printeri
             }
             else iPos = cb_printer.SelectedIndex;
 
-            pr = prpar.Printers[iPos];
+            pr = PrinterParams.Printers[iPos];
             if (pr != null)
             {
                 tb_naziv.Text = pr.GetNaziv();

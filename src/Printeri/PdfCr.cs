@@ -33,13 +33,13 @@ namespace Printeri
             Left += dLeft;
             Right = Left + 4.0;
             dCentar = (Left + Right) / 2.0;
-            sLogoFile = string.Format(@"{0}/logo/{1}", prpar.sDestFolder, "logo_net.jpg");
+            sLogoFile = string.Format(@"{0}/logo/{1}", PrinterParams.sDestFolder, "logo_net.jpg");
             if (File.Exists(sLogoFile))
             {
                 bLogoExist = true;
             }
 
-            string pdfPrn64 = string.Format(@"{0}/{1}", prpar.sDestFolder, sRacun);
+            string pdfPrn64 = string.Format(@"{0}/{1}", PrinterParams.sDestFolder, sRacun);
 
             Document = new PdfDocument(PaperType.A4, false, UnitOfMeasure.Inch, pdfPrn64);
             DefineFontResources();
@@ -51,7 +51,7 @@ namespace Printeri
 
             if (!bFileOnly)
             {
-                if (!gbool.bDirektA4) // windows default
+                if (!PrintOptions.bDirektA4) // windows default
                 {
                     Process p = new Process();
                     p.StartInfo.FileName = "explorer";
@@ -166,7 +166,7 @@ namespace Printeri
             if (sZki.Length == 32)
             {
                 PdfQRCode QRCode = new PdfQRCode(Document, qrLink, ErrorCorrection.M, 4);
-                if(gbool.bRightSideQR)
+                if(PrintOptions.bRightSideQR)
                 {
                     Contents.DrawQRCode(QRCode, Right - 0.3, dHy + 1, 1);
                 }

@@ -21,10 +21,10 @@ namespace Printeri
         public void PrintRacun(string sifra_blagajne, string sFiskalRAc,
             string operater, List<RacunModel> lRows)
         {
-            if (prpar.Printers[0] == null) { return; }
+            if (PrinterParams.Printers[0] == null) { return; }
             if (lRows == null || lRows.Count() == 0) { return; }
 
-            pr = prpar.Printers[0];
+            pr = PrinterParams.Printers[0];
             lp.PrinterName = pr.GetNaziv();
             lp.CP = pr.szKodnaStrana;
             int iSkip = 0;
@@ -47,7 +47,7 @@ namespace Printeri
                     else
                     if (oRow.Cmd == "QR")
                     {
-                        if (gbool.bAddEmptyRow)
+                        if (PrintOptions.bAddEmptyRow)
                         {
                             lp.PrintLine(pr.PrintText(" ."));
                         }

@@ -642,7 +642,7 @@ namespace LanneLix.Fiscal
             }
 
             DataTable szData = new DataTable();
-            szData = fxch.GetDataXchaRacun(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, out sErr);
+            szData = ExchangeTransactions.GetDataXchaRacun(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, out sErr);
             if (szData.Rows.Count == 0)
             {
                 AppUtilities.TrcLogError("DXCH", "Error - no transakcion found: " + line);
@@ -676,7 +676,7 @@ namespace LanneLix.Fiscal
             iFsStat = int.Parse(row["fsstat"].ToString());
             iFiRac = int.Parse(row["firac"].ToString());
             iFiSRac = int.Parse(row["fisrac"].ToString());
-            szJir1 = fxch.Left(szSerBroj, 2);
+            szJir1 = ExchangeTransactions.Left(szSerBroj, 2);
 
             if (szJir1 != "O0" && szJir1 != "P0")
             {
@@ -733,7 +733,7 @@ namespace LanneLix.Fiscal
                 szBrojRac = row["fsmd"].ToString().Trim();
                 if (szJir1.Length == 36 && szBrojRac.Length == 32)
                 {
-                    fxch.UpdStatus(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, out sErr);
+                    ExchangeTransactions.UpdStatus(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, out sErr);
                     AppUtilities.TrcLogError("DXCH", "ERROR - JIR je već unesen u bazu za storno zahtjev " + line);
                     return -1;
                 }
@@ -754,7 +754,7 @@ namespace LanneLix.Fiscal
                     {
                         InvoiceHeader.DatVrijeme = szDatVritrans;
                     }
-                    fxch.UpdDatVriStor(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, InvoiceHeader.DatVrijeme, out sErr);
+                    ExchangeTransactions.UpdDatVriStor(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, InvoiceHeader.DatVrijeme, out sErr);
                 }
                 else
                 {
@@ -767,7 +767,7 @@ namespace LanneLix.Fiscal
                 szBrojRac = row["fmd"].ToString().Trim();
                 if (szJir1.Length == 36 && szBrojRac.Length == 32)
                 {
-                    fxch.UpdStatus(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, out sErr);
+                    ExchangeTransactions.UpdStatus(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, out sErr);
                     AppUtilities.TrcLogError("DXCH", "ERROR - JIR je već unesen u bazu za zahtjev " + line);
                     return -1;
                 }
@@ -810,7 +810,7 @@ namespace LanneLix.Fiscal
                 ReceiptFields.ZastKod = ZastitniKodIzracun(RegistryConfig.PrivateCertName, sZaPotpis);
                 if (ReceiptFields.ZastKod.Length == 32)
                 {
-                    fxch.UpdDataZki(ExchangeSettings.szTrans, ReceiptFields.ZastKod, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, InvoiceFiles.OznPosPr, out sErr);
+                    ExchangeTransactions.UpdDataZki(ExchangeSettings.szTrans, ReceiptFields.ZastKod, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, InvoiceFiles.OznPosPr, out sErr);
                 }
             }
             return 0;
@@ -1309,7 +1309,7 @@ namespace LanneLix.Fiscal
                             if (InvoiceFiles.sFilePath.IndexOf("XCHANGE") > 0) 
                             {
                                 string sErrMsg = "";
-                                fxch.UpdDataJirUid(ExchangeSettings.szTrans, sJIR, AppState.sIdMessage, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, ReceiptFields.NakDost, out sErrMsg);
+                                ExchangeTransactions.UpdDataJirUid(ExchangeSettings.szTrans, sJIR, AppState.sIdMessage, ExchangeSettings.szDatVriTrans, ExchangeSettings.szStorno, ReceiptFields.NakDost, out sErrMsg);
                                 if (sErrMsg.Length == 0)
                                 {
                                     AppUtilities.TryToDelete(InvoiceFiles.sFilePath, out sErrMsg);

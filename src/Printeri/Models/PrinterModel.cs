@@ -70,7 +70,7 @@ namespace Printeri.Models
 
         public string PrintTitle(string s)
         {
-            return Margin() + (gbool.bDoubleHight ? seq.SetDoubleHeightFontA() : "") + seq.BoldON() + s + seq.BoldOFF() + seq.SetNormalFont();
+            return Margin() + (PrintOptions.bDoubleHight ? seq.SetDoubleHeightFontA() : "") + seq.BoldON() + s + seq.BoldOFF() + seq.SetNormalFont();
         }
 
         public string PrintTextDH(string s)
@@ -90,11 +90,11 @@ namespace Printeri.Models
 
         public void PrintFinish(Action<string> print)
         {
-            if (!bDisableCut1 && gbool.CutPaper)
+            if (!bDisableCut1 && PrintOptions.CutPaper)
             {
                 print(seq.CutPaper());
             }
-            print(gbool.bDrawerPIN2 ? seq.OpenCashDrawer2Pin() : seq.OpenCashDrawer5Pin());
+            print(PrintOptions.bDrawerPIN2 ? seq.OpenCashDrawer2Pin() : seq.OpenCashDrawer5Pin());
         }
     }
 }

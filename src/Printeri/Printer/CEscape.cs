@@ -338,7 +338,7 @@ namespace Printeri.Printer
                 szZKI, szDatum, szIznos);
             }
 
-            if (gbool.bGraficQR)
+            if (PrintOptions.bGraficQR)
             {
                 // Start grafiski QR
                 PrintQrGraf(lp, szQRCode);
@@ -388,12 +388,12 @@ namespace Printeri.Printer
 
         public bool PrintQrGraf(LPrinter lp, string sLinkData)
         {
-            prpar.iImageFile++;
-            string sImageFile = string.Format(@"C:/ZENTEMEX/PU-APP/QR/{0}.bmp", prpar.iImageFile);
+            PrinterParams.iImageFile++;
+            string sImageFile = string.Format(@"C:/ZENTEMEX/PU-APP/QR/{0}.bmp", PrinterParams.iImageFile);
 
             using (QRCoder.QRCodeGenerator qrGenerator = new QRCoder.QRCodeGenerator())
             {
-                QRCoder.QRCodeGenerator.ECCLevel eccLevel = (QRCoder.QRCodeGenerator.ECCLevel)gbool.iLevel;
+                QRCoder.QRCodeGenerator.ECCLevel eccLevel = (QRCoder.QRCodeGenerator.ECCLevel)PrintOptions.iLevel;
 
                 using (QRCoder.QRCodeData qrCodeData = qrGenerator.CreateQrCode(sLinkData, eccLevel))
                 {

@@ -22,7 +22,7 @@ namespace Printeri.Services
         {
             LPrinter lp = new LPrinter();
 
-            foreach (PrinterModel pr in prpar.Printers)
+            foreach (PrinterModel pr in PrinterParams.Printers)
             {
                 if (pr != null)
                 {
@@ -59,7 +59,7 @@ namespace Printeri.Services
         public static void PrintXchFile()
         {
             if (LanneLix.AppState.bActiv) { return; }
-            if (!File.Exists(prpar.sXchFile)) { return; }
+            if (!File.Exists(PrinterParams.sXchFile)) { return; }
             LanneLix.AppState.bActiv = true;
 
             System.Threading.Thread.Sleep(1000);
@@ -76,7 +76,7 @@ namespace Printeri.Services
             /////////////// PU READ TO EOF lRows ///////////////////////////////////
             try
             {
-                using (FileStream fs = File.OpenRead(prpar.sXchFile))
+                using (FileStream fs = File.OpenRead(PrinterParams.sXchFile))
                 using (StreamReader sr = new StreamReader(fs, Encoding.Default, true))
                 {
                     string sRedak = string.Empty;
@@ -107,7 +107,7 @@ namespace Printeri.Services
                         }
                         else
                         if ((sRedakT.StartsWith("ZA UPLATU") ||
-                            sRedakT.StartsWith("ZA ISPLATU")) && gbool.bIznosDblH)
+                            sRedakT.StartsWith("ZA ISPLATU")) && PrintOptions.bIznosDblH)
                         {
                             oRacRow = new RacunModel();
                             oRacRow.Cmd = "DBLH";
@@ -196,10 +196,10 @@ namespace Printeri.Services
             System.Threading.Thread.Sleep(25);
             GenerateRacun("Šifra blagajne", szRac, "Operater", lRows);
             String szOut = string.Empty;
-            if (File.Exists(prpar.sXchFile))
+            if (File.Exists(PrinterParams.sXchFile))
             {
                 System.Threading.Thread.Sleep(100);
-                LanneLix.AppUtilities.TryToDelete(prpar.sXchFile, out szOut);
+                LanneLix.AppUtilities.TryToDelete(PrinterParams.sXchFile, out szOut);
             }
             LanneLix.AppState.bActiv = false;
 
@@ -207,8 +207,8 @@ namespace Printeri.Services
 
         private static void GenerateRacun(string sifra_blagajne, string sRacun, string operater, List<RacunModel> lRows)
         {
-            PrinterModel prPOS = prpar.Printers[0];
-            PrinterModel prPDF = prpar.Printers[4];
+            PrinterModel prPOS = PrinterParams.Printers[0];
+            PrinterModel prPDF = PrinterParams.Printers[4];
 
             if (prPOS.szNaziv.Trim().Length > 0)
             {

@@ -4,7 +4,7 @@ using System.Printing;
 
 namespace Printeri
 {
-    public static class prpar
+    public static class PrinterParams
     {
         public static PrinterModel[] Printers;
 
@@ -18,7 +18,7 @@ namespace Printeri
         public static int TcpTimeout = 1; // sek if not used in config
     }
 
-    public static class gbool
+    public static class PrintOptions
     {
         public static bool bKuhProred = false;
         public static bool bDoubleHight = false;

@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 
 namespace LanneLix
 {
-    public static class fxch
+    public static class ExchangeTransactions
     {
 
         public static void TrcLogIn(string sDesc, string sRight, string sLogString)      //      korisniku
