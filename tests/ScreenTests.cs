@@ -58,25 +58,25 @@ namespace LanneLix.Tests
             XCHANGE_RACUNI frm = new XCHANGE_RACUNI();
             frm.Show();
             DataGridView grid = Helpers.Field<DataGridView>(frm, "DATA_GRID_RACUNI");
-            Helpers.Call(frm, "InsertTrans", "NE");
+            Helpers.Call(frm, "LoadTrans", "NE");
             Assert.Equal(new[] { buy, sale }, Serials(grid).OrderBy(s => s).ToArray());
             Assert.Equal("TEST", PageLayoutSettings.CompanyName.Substring(0, 4));
 
             Helpers.Field<DateTimePicker>(frm, "dtOd").Value = new DateTime(2031, 1, 15);
             Helpers.Field<DateTimePicker>(frm, "dtDo").Value = new DateTime(2031, 1, 16);
-            Helpers.Call(frm, "InsertTrans", "PR");
+            Helpers.Call(frm, "LoadTrans", "PR");
             Assert.Equal(3, Serials(grid).Length);
             Helpers.Field<DateTimePicker>(frm, "dtDatumObrade").Value = new DateTime(2031, 1, 16);
-            Helpers.Call(frm, "InsertTrans", "TR");
+            Helpers.Call(frm, "LoadTrans", "TR");
             Assert.Equal(new[] { done }, Serials(grid));
-            Helpers.Call(frm, "InsertTrans", "PR");
+            Helpers.Call(frm, "LoadTrans", "PR");
             Assert.Contains("OD: 15.01.2031 DO 16.01.2031 - TEST D.O.O.", PrintToPdfQueue(Helpers.Field<PrintDocument>(frm, "printDocument1")));
             Assert.Equal(DataGridViewContentAlignment.MiddleRight, grid.Columns["iznos_u_kunama"].InheritedStyle.Alignment);   // printing keeps the columns' own style
 
             Helpers.Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
             Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Helpers.Field<Label>(frm, "lblMessage").Text);
 
-            Helpers.Call(frm, "InsertTrans", "NE");
+            Helpers.Call(frm, "LoadTrans", "NE");
             Helpers.Call(frm, "btnFiskaliziraj_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "XCHANGE" + buy + "2031.in", "XCHANGE" + sale + "2031.in", "XCHANGE" + sale + "2031S.in" },
                 Directory.GetFiles(AppState.sInDir).Select(Path.GetFileName).OrderBy(s => s).ToArray());

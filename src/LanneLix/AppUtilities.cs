@@ -459,14 +459,14 @@ namespace LanneLix
             return bIsOk;
         }
 
-        public static string[] GetAllFiles(string sDirectory, string sWay, out int iCount)
+        public static string[] GetAllFiles(string sDirectory, string sPattern, out int iCount)
         {
             iCount = 0;
             if (!Directory.Exists(sDirectory))
             {
                 return null;
             }
-            string[] files = Directory.GetFiles(sDirectory, sWay, SearchOption.AllDirectories);
+            string[] files = Directory.GetFiles(sDirectory, sPattern, SearchOption.AllDirectories);
             iCount = files.Count();
             return files;
         }

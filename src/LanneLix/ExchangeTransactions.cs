@@ -9,11 +9,11 @@ namespace LanneLix
     public static class ExchangeTransactions
     {
 
-        public static void TrcLogIn(string sDesc, string sRight, string sLogString)      //      korisniku
+        public static void TrcLogIn(string sDesc, string sName, string sLogString)      //      korisniku
         {
             FileStream ostrm;
             StreamWriter writer;
-            ostrm = new FileStream(string.Format(AppState.sInDir + @"/XCHANGE{0}.in", sRight), FileMode.Create, FileAccess.Write);
+            ostrm = new FileStream(string.Format(AppState.sInDir + @"/XCHANGE{0}.in", sName), FileMode.Create, FileAccess.Write);
             writer = new StreamWriter(ostrm);
             writer.WriteLine(sDesc + sLogString);
             writer.Close();

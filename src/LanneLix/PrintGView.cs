@@ -49,15 +49,15 @@ namespace LanneLix
             InitializeComponent();
         }
 
-        private void PrintingForm_Load(object sender, EventArgs e)
+        private void PrintGView_Load(object sender, EventArgs e)
         {
             RenameColumns();
-            var dateColumns = dtp.Columns.Cast<DataColumn>()
+            var stringColumns = dtp.Columns.Cast<DataColumn>()
                             .Where(c => c.DataType == typeof(string)).ToArray();
 
             foreach (DataRow eachRow in dtp.Rows)
             {
-                foreach (DataColumn eachCol in dateColumns)
+                foreach (DataColumn eachCol in stringColumns)
                 {
                     if (eachRow[eachCol] != DBNull.Value)
                     {
@@ -411,7 +411,7 @@ namespace LanneLix
             this.MinimizeBox = false;
             this.Name = "PrintGView";
             this.Text = "Datagrid print preview";
-            this.Load += new System.EventHandler(this.PrintingForm_Load);
+            this.Load += new System.EventHandler(this.PrintGView_Load);
             ((System.ComponentModel.ISupportInitialize)(this.DATA_GRID_PRN)).EndInit();
             this.splitContainer1.Panel1.ResumeLayout(false);
             this.splitContainer1.Panel2.ResumeLayout(false);

@@ -155,7 +155,7 @@ namespace LanneLix
     private void timer1_Tick(object sender, EventArgs e)
     {
       timer1.Enabled = false;
-      InsertTrans(sDo);
+      LoadTrans(sDo);
       bDisableEvent = false;
     }
 
@@ -203,7 +203,7 @@ namespace LanneLix
       cmbIzbornik.Text = "";
     }
 
-    private void InsertTrans(string sWhat)
+    private void LoadTrans(string sWhat)
     {
       Cursor.Current = Cursors.WaitCursor;
       _dbHelper = new DBHelper();
@@ -278,7 +278,7 @@ namespace LanneLix
       ShowFormFisk(sDo);
       if (sDo == "NE")
       {
-        InsertTrans(sDo);
+        LoadTrans(sDo);
       }
     }
 
@@ -291,7 +291,7 @@ namespace LanneLix
     private void btnPrikazi_Click(object sender, EventArgs e)
     {
       sDo = cmbIzbornik.Text.Length >= 2 ? cmbIzbornik.Text.Substring(0, 2) : cmbIzbornik.Text;
-      InsertTrans(sDo);
+      LoadTrans(sDo);
     }
 
     private void DATA_GRID_RACUNI_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
@@ -593,11 +593,11 @@ namespace LanneLix
       Cursor.Current = Cursors.WaitCursor;
 
 
-      Stopwatch slov = new Stopwatch();
-      slov.Start();
+      Stopwatch stopwatch = new Stopwatch();
+      stopwatch.Start();
       XmlDocument docXMLCis = TS.PosaljiEcho("Echo servera porezne uprave je ok");
-      slov.Stop();
-      string sT = string.Format("Odziv: {0}.{1} [ss.msec] ", slov.Elapsed.Seconds, slov.Elapsed.Milliseconds);
+      stopwatch.Stop();
+      string sT = string.Format("Odziv: {0}.{1} [ss.msec] ", stopwatch.Elapsed.Seconds, stopwatch.Elapsed.Milliseconds);
       if (docXMLCis != null)
       {
         string sErrMessage = "";

@@ -38,7 +38,7 @@ namespace Printeri
             };
         }
 
-        public static byte[] ImageI(System.Drawing.Bitmap image)
+        public static byte[] ImageToEscPos(System.Drawing.Bitmap image)
         {
             var data = GetBitmapData(image);
             var dots = data.Dots;

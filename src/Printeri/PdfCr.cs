@@ -39,9 +39,9 @@ namespace Printeri
                 bLogoExist = true;
             }
 
-            string pdfPrn64 = string.Format(@"{0}/{1}", PrinterParams.sDestFolder, sRacun);
+            string sPdfFile = string.Format(@"{0}/{1}", PrinterParams.sDestFolder, sRacun);
 
-            Document = new PdfDocument(PaperType.A4, false, UnitOfMeasure.Inch, pdfPrn64);
+            Document = new PdfDocument(PaperType.A4, false, UnitOfMeasure.Inch, sPdfFile);
             DefineFontResources();
             Document.Debug = Debug;
 
@@ -55,14 +55,14 @@ namespace Printeri
                 {
                     Process p = new Process();
                     p.StartInfo.FileName = "explorer";
-                    p.StartInfo.Arguments = pdfPrn64;
+                    p.StartInfo.Arguments = sPdfFile;
                     p.Start();
                 }
                 else
                 { 
                     try
                     {
-                        Process.Start(new ProcessStartInfo(pdfPrn64)
+                        Process.Start(new ProcessStartInfo(sPdfFile)
                         {
                             UseShellExecute = true,
                             Arguments = "\"" + sPrinterName + "\"",

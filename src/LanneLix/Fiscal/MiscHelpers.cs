@@ -641,14 +641,13 @@ namespace LanneLix.Fiscal
                 }
             }
 
-            DataTable szData = new DataTable();
-            szData = ExchangeTransactions.GetDataXchaRacun(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, out sErr);
-            if (szData.Rows.Count == 0)
+            DataTable dtData = ExchangeTransactions.GetDataXchaRacun(ExchangeSettings.szTrans, ExchangeSettings.szDatVriTrans, out sErr);
+            if (dtData.Rows.Count == 0)
             {
                 AppUtilities.TrcLogError("DXCH", "Error - no transakcion found: " + line);
                 return -1;
             }
-            DataRow row = szData.Rows[0];
+            DataRow row = dtData.Rows[0];
             string szSerBroj = "";
             string szDatVritrans = "";
             string szStorno = "";
@@ -1709,7 +1708,7 @@ namespace LanneLix.Fiscal
         {
             string fileName = "";
             string resultPath = "";
-            bool przvi = true;
+            bool bFirst = true;
 
             try
             {
@@ -1729,10 +1728,10 @@ namespace LanneLix.Fiscal
                     {
                         if (File.Exists(filePaths[i]))
                         {
-                            if (przvi)
+                            if (bFirst)
                             {
                                 resultPath = filePaths[i];
-                                przvi = false;
+                                bFirst = false;
                             }
                             else
                             {

@@ -434,7 +434,7 @@ namespace Printeri.Printer
                 return false;
             }
 
-            byte[] filec = Image.ImageI(new Bitmap(sImageFile));
+            byte[] filec = Image.ImageToEscPos(new Bitmap(sImageFile));
             byte[] cAlignCenter = { 27, 97, 49 };
 
             byte[] prestr = { 27, 64 };

@@ -69,9 +69,9 @@ namespace Printeri.Services
             string szZKI = string.Empty;
             string szRac = string.Empty;
             string szDatR = string.Empty;
-            string todel = string.Empty;
+            string szIznos = string.Empty;
             string szJir = string.Empty;
-            decimal tempu = 0;
+            decimal dIznos = 0;
             
             /////////////// PU READ TO EOF lRows ///////////////////////////////////
             try
@@ -160,10 +160,10 @@ namespace Printeri.Services
                         {
                             string sVal = sRedakT.Substring(24);
                             int ix = sVal.IndexOf(".");
-                            todel = sVal.Substring(0, ix + 3);
-                            tempu = decimal.Parse(todel, System.Globalization.CultureInfo.InvariantCulture);
-                            tempu = tempu * 100;
-                            todel = string.Format("{0:0}", tempu);
+                            szIznos = sVal.Substring(0, ix + 3);
+                            dIznos = decimal.Parse(szIznos, System.Globalization.CultureInfo.InvariantCulture);
+                            dIznos = dIznos * 100;
+                            szIznos = string.Format("{0:0}", dIznos);
                             oRacRow = new RacunModel();
                             oRacRow.Cmd = "";
                             oRacRow.Opis = sRedak;
@@ -184,9 +184,9 @@ namespace Printeri.Services
                 LanneLix.AppUtilities.RestartAppItself("Exception-" + ex.Message.ToString());
             }
             //////////////////////// END  /////////////////////////////////
-            if (szDatR.Length == 13 && szZKI.Length == 32 && todel.Length > 0)
+            if (szDatR.Length == 13 && szZKI.Length == 32 && szIznos.Length > 0)
             {
-                string szQrRow = string.Format("{0};{1};{2};{3}", szDatR, szZKI, szJir, todel);
+                string szQrRow = string.Format("{0};{1};{2};{3}", szDatR, szZKI, szJir, szIznos);
                 oRacRow = new RacunModel();
                 oRacRow.Cmd = "QR";
                 oRacRow.Opis = szQrRow;
