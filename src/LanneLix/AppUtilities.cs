@@ -210,17 +210,14 @@ namespace LanneLix
             }
             if (sAtr == "R")
             {
-                FileAttributes attr = File.GetAttributes(fullPath);
                 File.SetAttributes(fullPath, FileAttributes.ReadOnly);
             }
             else if (sAtr == "H")
             {
-                FileAttributes attr = File.GetAttributes(fullPath);
                 File.SetAttributes(fullPath, FileAttributes.Hidden);
             }
             else
             {
-                FileAttributes attr = File.GetAttributes(fullPath);
                 File.SetAttributes(fullPath, FileAttributes.Normal);
             }
             System.Threading.Thread.Sleep(50);
@@ -1299,7 +1296,7 @@ namespace LanneLix
                 string sL = (string)rgg.GetValue("sLevel", "M");
                 Printeri.PrintOptions.iLevel = (sL == "L") ? 0 : (sL == "M") ? 1 : (sL == "Q") ? 2 : 3;
 
-                string sPMult = (string)rgg.GetValue("dPrinterMult", "200"); ;
+                string sPMult = (string)rgg.GetValue("dPrinterMult", "200");
                 Printeri.PrintOptions.dPrinterMult = 260;
                 double.TryParse(sPMult, out Printeri.PrintOptions.dPrinterMult);
 

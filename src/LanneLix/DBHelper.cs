@@ -18,7 +18,7 @@ namespace LanneLix
             }
             catch (Exception ex)
             {
-                sErrMsg = ex.Message.ToString();
+                sErrMsg = ex.Message;
                 bStatus = false;
             }
             finally
@@ -36,15 +36,14 @@ namespace LanneLix
         public static IDbConnection GetConnection(out string sErrMsg)
         {
             sErrMsg = "";
-            IDbConnection cnn = null;
-            cnn = new SqlConnection(ExchangeSettings.ConnectionString);
+            IDbConnection cnn = new SqlConnection(ExchangeSettings.ConnectionString);
             try
             {
                 cnn.Open();
             }
             catch (Exception ex)
             {
-                sErrMsg = ex.Message.ToString();
+                sErrMsg = ex.Message;
             }
             return cnn;
         }
@@ -73,7 +72,7 @@ namespace LanneLix
             }
             catch (Exception ex)
             {
-                errMsg = ex.Message.ToString();
+                errMsg = ex.Message;
             }
             return d;
         }
@@ -103,7 +102,7 @@ namespace LanneLix
                 }
                 catch (Exception ex)
                 {
-                    errMsg = ex.Message.ToString();
+                    errMsg = ex.Message;
                 }
             }
             return sResult;

@@ -38,7 +38,6 @@ namespace LanneLix
 
         public static DataTable GetDataXchaRacun(string sTrans, string sDatVri, out string sOut)
         {
-            DataTable dtbl;
             sOut = "";
             DBHelper DBH = new DBHelper();
 
@@ -46,8 +45,7 @@ namespace LanneLix
             StringBuilder sb = new StringBuilder("SELECT TOP 1 serijski_broj, firac, datum_i_vrijeme_transakcije, iznos_provizije, iznos_u_kunama, fstatus, fmd, fjed, fuid, serijski_broj_tiskanog_obrasca, fisrac, fsstat, fiblag, fsmd, fsjed, fsuid, fppr, foib_cert, foib_oper, fnote, tec_tl_datum_tecajne_liste, status_storna FROM blagajnicke_transakcije ");
             sb.Append("WHERE serijski_broj = @trans AND  CONVERT(char,datum_i_vrijeme_transakcije,104) = @dat ");
             sb.Append("ORDER BY datum_i_vrijeme_transakcije DESC");
-            dtbl = DBH.ExecuteDataTable(sb.ToString(), new SqlParameter[] { Par("@trans", sTrans.Trim()), Par("@dat", sdat) }, out sOut);
-            return dtbl;
+            return DBH.ExecuteDataTable(sb.ToString(), new SqlParameter[] { Par("@trans", sTrans.Trim()), Par("@dat", sdat) }, out sOut);
         }
 
         public static string UpdDatVriStor(string sTrans, string sDatVriTran, string sDatVriStorna, out string sOut)

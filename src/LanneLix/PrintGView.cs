@@ -193,8 +193,8 @@ namespace LanneLix
                 {
                     foreach (DataGridViewColumn GridCol in DATA_GRID_PRN.Columns)
                     {
-                        double fDouble = ((double)GridCol.Width / (double)iTotalWidth * (double)iTotalWidth);
-                        iTmpWidth = (int)(Math.Floor(fDouble * ((double)e.MarginBounds.Width / (double)iTotalWidth)));
+                        double fDouble = (double)GridCol.Width / iTotalWidth * iTotalWidth;
+                        iTmpWidth = (int)Math.Floor(fDouble * ((double)e.MarginBounds.Width / iTotalWidth));
                         iHeaderHeight = (int)(e.Graphics.MeasureString(GridCol.HeaderText,
                                 GridCol.InheritedStyle.Font, iTmpWidth).Height) + 6;
                         arrColumnLefts.Add(iLeftMargin);
@@ -278,7 +278,7 @@ namespace LanneLix
 
                                 e.Graphics.DrawString(Cel.FormattedValue.ToString(), Cel.InheritedStyle.Font,
                                     new SolidBrush(Cel.InheritedStyle.ForeColor), new RectangleF((int)arrColumnLefts[iCount],
-                                    (float)iTopMargin + 1f, (int)(arrColumnWidths[iCount]), iCellHeight),
+                                    iTopMargin + 1f, (int)(arrColumnWidths[iCount]), iCellHeight),
                                     strFormat);
 
                             }

@@ -112,12 +112,10 @@ namespace LanneLix
     private void GetDate20TlBack()
     {
       DBHelper _dbHelper = new DBHelper();
-      DateTime dtTecajna_Lista;
-      dtTecajna_Lista = new DateTime();
-      System.Data.DataTable dt = new System.Data.DataTable();
+      DateTime dtTecajna_Lista = new DateTime();
       string sMsgError = string.Empty;
       string s = "SELECT TOP 20 datum_tecajne_liste FROM tecajna_lista WHERE status = 'A' OR status = 'V' ORDER BY datum_tecajne_liste DESC, broj_tecajne_liste DESC";
-      dt = _dbHelper.ExecuteDataTable(s, out sMsgError);
+      System.Data.DataTable dt = _dbHelper.ExecuteDataTable(s, out sMsgError);
       if (dt.Rows.Count > 0)
       {
 
@@ -137,10 +135,9 @@ namespace LanneLix
     {
       string sTvrtka = string.Empty;
       DBHelper _dbHelper = new DBHelper();
-      System.Data.DataTable dta = new System.Data.DataTable();
       string sMsgError = string.Empty;
       string s = "SELECT TOP 1 conf_opis FROM dbo.db_config WHERE conf_broj_blagajne = 0 AND RTRIM(conf_grupa) = 'pkorisnik' AND RTRIM(conf_podgrupa) = '' AND RTRIM(conf_varijabla) = 'tvrtka'";
-      dta = _dbHelper.ExecuteDataTable(s, out sMsgError);
+      System.Data.DataTable dta = _dbHelper.ExecuteDataTable(s, out sMsgError);
       if (dta.Rows.Count > 0)
       {
         sTvrtka = dta.Rows[0]["conf_opis"].ToString().Trim();
@@ -315,8 +312,7 @@ namespace LanneLix
       lblDatum.Visible = false; dtDatumObrade.Visible = false;
       btnFiskaliziraj.Visible = false; cmbIzbornik.Text = "";
       cmbIzbornik.Refresh();
-      DataTable dt = new DataTable();
-      dt = (DataTable)DATA_GRID_RACUNI.DataSource;
+      DataTable dt = (DataTable)DATA_GRID_RACUNI.DataSource;
 
       for (int i = dt.Rows.Count - 1; i >= 0; i--)
       {
@@ -470,9 +466,9 @@ namespace LanneLix
         {
           foreach (DataGridViewColumn GridCol in DATA_GRID_RACUNI.Columns)
           {
-            iTmpWidth = (int)(Math.Floor((double)((double)GridCol.Width /
-                           (double)iTotalWidth * (double)iTotalWidth * ((double)e.MarginBounds.Width /
-                           (double)iTotalWidth))));
+            iTmpWidth = (int)Math.Floor((double)GridCol.Width /
+                           iTotalWidth * iTotalWidth * ((double)e.MarginBounds.Width /
+                           iTotalWidth));
 
             iHeaderHeight = (int)(e.Graphics.MeasureString(GridCol.HeaderText,
                         GridCol.InheritedStyle.Font, iTmpWidth).Height) + 11;
@@ -557,8 +553,8 @@ namespace LanneLix
                 }
                 e.Graphics.DrawString(Cel.FormattedValue.ToString(),
                         Cel.InheritedStyle.Font, new SolidBrush(Cel.InheritedStyle.ForeColor),
-                        new RectangleF((int)arrColumnLefts[iCount], (float)iTopMargin,
-                        (int)arrColumnWidths[iCount], (float)iCellHeight), strFormat);
+                        new RectangleF((int)arrColumnLefts[iCount], iTopMargin,
+                        (int)arrColumnWidths[iCount], iCellHeight), strFormat);
               }
               //Drawing Cells Borders
               e.Graphics.DrawRectangle(Pens.Black, new Rectangle((int)arrColumnLefts[iCount],

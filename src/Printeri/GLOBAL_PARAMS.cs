@@ -70,7 +70,7 @@ namespace Printeri {
             cmbLevel.Text = (PrintOptions.iLevel == 0) ? "L" : (PrintOptions.iLevel == 1) ? "M" : (PrintOptions.iLevel == 2) ? "Q" : "H";
             numMultpleSize.Value = (decimal)PrintOptions.dPrinterMult;
             PrintOptions.iLineSpace = 0;
-            numLineSpace.Value = (decimal)PrintOptions.iLineSpace;
+            numLineSpace.Value = PrintOptions.iLineSpace;
         }
 
         private void btn_odustani_Click(object sender, EventArgs e) {

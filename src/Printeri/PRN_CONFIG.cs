@@ -66,7 +66,7 @@ namespace Printeri
         private void btn_test_Click(object sender, System.EventArgs e)
         {
             SetDfltParams();
-            bool bResult = Printeri.Services.PrintServices.PrintTest(new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text.ToString(), cb_driver.SelectedItem.ToString(), cb_code.SelectedItem.ToString(), tb_printer_port.Text.ToString(), cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false));
+            bool bResult = Printeri.Services.PrintServices.PrintTest(new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text, cb_driver.SelectedItem.ToString(), cb_code.SelectedItem.ToString(), tb_printer_port.Text, cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false));
             if (!bResult)
             {
                 MessageBox.Show("Ne mogu pronaći printer??");

@@ -81,8 +81,7 @@ namespace Printeri
 
         void DefineFontResources()
         {
-            string ff = "Consolas";
-            ConsolasNormal = PdfFont.CreatePdfFont(Document, ff, FontStyle.Regular, true);
+            ConsolasNormal = PdfFont.CreatePdfFont(Document, "Consolas", FontStyle.Regular, true);
         }
 
         public void FaktureHeadTable(List<RacunModel> lRows)

@@ -1689,7 +1689,7 @@ namespace LanneLix.Fiscal
             {
                 for (int i = 0; i < n; i++)
                 {
-                    if (System.IO.File.Exists((string)filePaths[i]))
+                    if (System.IO.File.Exists(filePaths[i]))
                     {
                         filePath = filePaths[i];
                         fileName = filePath.Substring(0, filePath.Length - 1);
@@ -1735,7 +1735,7 @@ namespace LanneLix.Fiscal
                             }
                             else
                             {
-                                if (String.Compare(resultPath, (string)filePaths[i]) > 0)
+                                if (String.Compare(resultPath, filePaths[i]) > 0)
                                 {
                                     resultPath = filePaths[i];
                                 }

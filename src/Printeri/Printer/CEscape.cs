@@ -17,7 +17,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'p');
+            sb.Append('p');
             sb.Append((char)0);
             sb.Append((char)30);
             sb.Append((char)30);
@@ -28,7 +28,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'p');
+            sb.Append('p');
             sb.Append((char)1);
             sb.Append((char)30);
             sb.Append((char)30);
@@ -39,7 +39,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'@');
+            sb.Append('@');
 
             return sb.ToString();
         }
@@ -48,7 +48,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'a');
+            sb.Append('a');
             sb.Append((char)1);
             return sb.ToString();
         }
@@ -57,7 +57,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'E');
+            sb.Append('E');
             sb.Append((char)1);
             return sb.ToString();
         }
@@ -66,7 +66,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'E');
+            sb.Append('E');
             sb.Append((char)0);
             return sb.ToString();
         }
@@ -75,7 +75,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'a');
+            sb.Append('a');
             sb.Append((char)0);
             return sb.ToString();
         }
@@ -83,7 +83,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'a');
+            sb.Append('a');
             sb.Append((char)2);
             return sb.ToString();
         }
@@ -92,7 +92,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'R');
+            sb.Append('R');
             sb.Append((char)15);
             return sb.ToString();
         }
@@ -101,7 +101,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'S');
+            sb.Append('S');
             return sb.ToString();
         }
 
@@ -109,7 +109,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'t');
+            sb.Append('t');
             sb.Append((char)18);
             return sb.ToString();
         }
@@ -118,7 +118,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
-            sb.Append((char)'V');
+            sb.Append('V');
             sb.Append((char)0x01);
             return sb.ToString();
         }
@@ -127,7 +127,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'d');
+            sb.Append('d');
             sb.Append((char)pNumLines);
             return sb.ToString();
         }
@@ -136,7 +136,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'d');
+            sb.Append('d');
             sb.Append((char)pNumLines);
             return sb.ToString();
         }
@@ -154,7 +154,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'M');
+            sb.Append('M');
             sb.Append((char)0);
             return sb.ToString();
         }
@@ -181,7 +181,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'!');
+            sb.Append('!');
             sb.Append((char)32);
             return sb.ToString();
         }
@@ -190,7 +190,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'!');
+            sb.Append('!');
             sb.Append((char)56);
             return sb.ToString();
         }
@@ -199,7 +199,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'!');
+            sb.Append('!');
             sb.Append((char)57);
             return sb.ToString();
         }
@@ -208,7 +208,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
-            sb.Append((char)'!');
+            sb.Append('!');
             sb.Append((char)0);
             return sb.ToString();
         }
@@ -217,7 +217,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
-            sb.Append((char)'L');
+            sb.Append('L');
             sb.Append((char)0);
             sb.Append((char)0);
             return sb.ToString();
@@ -227,7 +227,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'R');
+            sb.Append('R');
             sb.Append((char)15);
             return sb.ToString();
         }
@@ -236,7 +236,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
-            sb.Append((char)'B');
+            sb.Append('B');
             sb.Append((char)1);
             return sb.ToString();
         }
@@ -245,7 +245,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
-            sb.Append((char)'B');
+            sb.Append('B');
             sb.Append((char)0);
             return sb.ToString();
         }
@@ -254,7 +254,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'-');
+            sb.Append('-');
             sb.Append((char)0);
             return sb.ToString();
         }
@@ -263,7 +263,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'-');
+            sb.Append('-');
             sb.Append((char)1);
             return sb.ToString();
         }
@@ -272,7 +272,7 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append((char)'-');
+            sb.Append('-');
             sb.Append((char)2);
             return sb.ToString();
         }
@@ -282,7 +282,7 @@ namespace Printeri.Printer
             // Set Left Margin in text mode
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1D);
-            sb.Append((char)'L');
+            sb.Append('L');
             sb.Append((char)0);
             sb.Append((char)0);
             return sb.ToString();
@@ -357,7 +357,7 @@ namespace Printeri.Printer
             //LQ 
             byte[] qrLevelSelect = { 0x1D, 0x28, 0x6B, 0x03, 0x00, 0x31, 0x45, 0x31 };
             //podaci u qr kodu
-            byte[] qrdata = { 0x1D, 0x28, 0x6B, (byte)parL, parH, 0x31, 0x50, 0x30 };
+            byte[] qrdata = { 0x1D, 0x28, 0x6B, parL, parH, 0x31, 0x50, 0x30 };
             //izbor masine
             byte[] qrPrint = { 0x1D, 0x28, 0x6B, 0x03, 0x00, 0x31, 0x51, 0x30 };
             //postavi padding o 0

@@ -26,8 +26,7 @@ namespace Printeri.Services
             {
                 if (pr != null)
                 {
-                    List<RacunModel> lRows = null;
-                    lRows = PopulateData(pr);
+                    List<RacunModel> lRows = PopulateData(pr);
                     PrintRacunService rs = new PrintRacunService();
                     rs.PrintRacun("Šifra blagajne", "Fiskalni račun", "TEST", lRows);
                 }
@@ -37,8 +36,7 @@ namespace Printeri.Services
         public static bool PrintTest(PrinterModel pr)
         {
             if (pr == null) { return false; }
-            List<RacunModel> lRows = null;
-            lRows = PopulateData(pr);
+            List<RacunModel> lRows = PopulateData(pr);
 
             if (pr.iPosition == 4) // PDF printer
             {
@@ -181,7 +179,7 @@ namespace Printeri.Services
             }
             catch (Exception ex)
             {
-                LanneLix.AppUtilities.RestartAppItself("Exception-" + ex.Message.ToString());
+                LanneLix.AppUtilities.RestartAppItself("Exception-" + ex.Message);
             }
             //////////////////////// END  /////////////////////////////////
             if (szDatR.Length == 13 && szZKI.Length == 32 && szIznos.Length > 0)
