@@ -18,7 +18,7 @@ namespace Printeri
             lp = new LPrinter();
         }
 
-        public void PrintRacun(string sifra_blagajne, string sFiskalRAc,
+        public void PrintRacun(string sifra_blagajne, string sFiskalRac,
             string operater, List<RacunModel> lRows)
         {
             if (PrinterParams.Printers[0] == null) { return; }

@@ -7,7 +7,7 @@ namespace LanneLix.Fiscal
         // JIR iz odgovora CIS-a, "" kad ga nema
         public static string DohvatiJir(XmlDocument odgovor)
         {
-            XmlNodeList jir = odgovor.GetElementsByTagName("Jir", "http://www.apis-it.hr/fin/2012/types/f73");
+            XmlNodeList jir = odgovor.GetElementsByTagName("Jir", Schema.Fiskal.Ns);
             return jir.Count > 0 ? jir[0].InnerText : "";
         }
     }

@@ -389,7 +389,7 @@ namespace Printeri.Printer
         public bool PrintQrGraf(LPrinter lp, string sLinkData)
         {
             PrinterParams.iImageFile++;
-            string sImageFile = string.Format(@"C:/ZENTEMEX/PU-APP/QR/{0}.bmp", PrinterParams.iImageFile);
+            string sImageFile = string.Format(@"{0}/{1}.bmp", PrinterParams.sQrFolder, PrinterParams.iImageFile);
 
             using (QRCoder.QRCodeGenerator qrGenerator = new QRCoder.QRCodeGenerator())
             {

@@ -7,11 +7,11 @@ namespace Printeri.Services
 {
     class RacunServices
     {
-        public bool OnPrint(string sifra_blagajne, string sFiskalRAc,
+        public bool OnPrint(string sifra_blagajne, string sFiskalRac,
             string operater, List<RacunModel> lRows)
         {
             PrintRacunService oMozaik = new PrintRacunService();
-            oMozaik.PrintRacun(sifra_blagajne, sFiskalRAc, operater, lRows);
+            oMozaik.PrintRacun(sifra_blagajne, sFiskalRac, operater, lRows);
 
             return true;
         }
