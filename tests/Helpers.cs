@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using LanneLix;
 
 namespace LanneLix.Tests
@@ -65,6 +68,31 @@ namespace LanneLix.Tests
         public static void Call(object form, string name, params object[] args)
         {
             form.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        // runs a step while closing each message box or dialog that it opens, as the user's OK does; gives those windows
+        public static List<Form> ClosingDialogs(Action step)
+        {
+            List<Form> closed = new List<Form>();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    closed.Add(dialog);
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            try
+            {
+                step();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return closed;
         }
     }
 }

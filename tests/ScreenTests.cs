@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Drawing.Printing;
@@ -75,12 +76,71 @@ namespace LanneLix.Tests
 
             Helpers.Call(frm, "Echo_Server_Click", null, EventArgs.Empty);
             Assert.StartsWith("Echo servera porezne uprave je ok-> Odziv:", Helpers.Field<Label>(frm, "lblMessage").Text);
+            Assert.Matches(@"Odziv: \d+\.\d{3} \[ss\.msec\]", Helpers.Field<Label>(frm, "lblMessage").Text);   // 4 ms is 0.004
 
             Helpers.Call(frm, "LoadTrans", "NE");
             Helpers.Call(frm, "btnFiskaliziraj_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "XCHANGE" + buy + "2031.in", "XCHANGE" + sale + "2031.in", "XCHANGE" + sale + "2031S.in" },
                 Directory.GetFiles(AppState.sInDir).Select(Path.GetFileName).OrderBy(s => s).ToArray());
             Assert.Equal("DXCH" + sale + "15.01.2031T09:30:00S", File.ReadAllText(AppState.sInDir + "/XCHANGE" + sale + "2031S.in").TrimEnd());
+        }
+
+        private const string DeadDatabase = "Data Source=127.0.0.1,1;Initial Catalog=mjenjacnica;User ID=blagajna;Password=lozinka;Connect Timeout=1;";
+
+        [Fact]
+        public void Screen_ShowsAFailedQuery_AndHidesThePeriodForAnUnknownChoice()
+        {
+            XCHANGE_RACUNI frm = new XCHANGE_RACUNI();
+            frm.Show();
+            ExchangeSettings.ConnectionString = DeadDatabase;
+            Helpers.Call(frm, "LoadTrans", "NE");
+            Assert.StartsWith("ERROR - ", Helpers.Field<Label>(frm, "lblMessage").Text);
+
+            Helpers.Call(frm, "ShowFormFisk", "XY");
+            Assert.False(Helpers.Field<DateTimePicker>(frm, "dtOd").Visible || Helpers.Field<DateTimePicker>(frm, "dtDo").Visible);
+            frm.Close();
+        }
+
+        [Fact]
+        public void Screen_WithoutItsDatabase_SaysSo_AndClosesWithoutQuerying()
+        {
+            ExchangeSettings.ConnectionString = DeadDatabase;
+            PageLayoutSettings.CompanyName = "";
+            XCHANGE_RACUNI frm = new XCHANGE_RACUNI();
+
+            List<Form> boxes = Helpers.ClosingDialogs(frm.Show);
+
+            Assert.Single(boxes);
+            Assert.True(frm.IsDisposed);
+            Assert.Equal("", PageLayoutSettings.CompanyName);
+        }
+
+        [Fact]
+        public void PrintedGrid_HeaderRow_IsAsTallAsItsLongestHeader()
+        {
+            int[] heights = new[] { true, false }.Select(longFirst =>
+            {
+                string[] headers = { "broj tiskanog obrasca transakcije otkupa ili prodaje strane valute u mjenjačnici", "x" };
+                if (!longFirst)
+                {
+                    Array.Reverse(headers);
+                }
+                PrintGView view = new PrintGView();
+                foreach (string header in headers)
+                {
+                    view.dtp.Columns.Add(header);
+                }
+                view.dtp.Rows.Add(headers.Select(h => h == "x" ? new string('2', 80) : "1").ToArray());
+                view.Show();
+                Application.DoEvents();
+                PrintDocument doc = Helpers.Field<PrintDocument>(view, "printDocument1");
+                doc.PrintController = new PreviewPrintController();
+                doc.Print();
+                view.Close();
+                return Helpers.Field<int>(view, "iHeaderHeight");
+            }).ToArray();
+
+            Assert.Equal(heights[1], heights[0]);
         }
 
         [Fact]

@@ -149,7 +149,7 @@ namespace LanneLix
                 strFormat.Trimming = StringTrimming.EllipsisCharacter;
 
                 arrColumnLefts.Clear(); arrColumnWidths.Clear();
-                iCellHeight = 0; iRow = 0;
+                iCellHeight = 0; iHeaderHeight = 0; iRow = 0;
                 bFirstPage = true; bNewPage = true;
 
                 // Calculating Total Widths
@@ -195,8 +195,8 @@ namespace LanneLix
                     {
                         double fDouble = (double)GridCol.Width / iTotalWidth * iTotalWidth;
                         iTmpWidth = (int)Math.Floor(fDouble * ((double)e.MarginBounds.Width / iTotalWidth));
-                        iHeaderHeight = (int)(e.Graphics.MeasureString(GridCol.HeaderText,
-                                GridCol.InheritedStyle.Font, iTmpWidth).Height) + 6;
+                        iHeaderHeight = Math.Max(iHeaderHeight, (int)(e.Graphics.MeasureString(GridCol.HeaderText,
+                                GridCol.InheritedStyle.Font, iTmpWidth).Height) + 6);
                         arrColumnLefts.Add(iLeftMargin);
                         arrColumnWidths.Add(iTmpWidth);
                         iLeftMargin += iTmpWidth;
@@ -226,35 +226,40 @@ namespace LanneLix
                             // Declare Document print
                             strFormat = new StringFormat();
                             strFormat.Alignment = StringAlignment.Near;
-                            e.Graphics.DrawString(sFirma, new Font("Arial", 7, FontStyle.Regular),
+                            Font fArial = new Font("Arial", 7, FontStyle.Regular);
+                            e.Graphics.DrawString(sFirma, fArial,
                                     Brushes.Black, 20, 10);
                             strFormat = new StringFormat();
                             strFormat.Alignment = StringAlignment.Far;
-                            e.Graphics.DrawString(sDatum, new Font("Arial", 7, FontStyle.Regular),
+                            e.Graphics.DrawString(sDatum, fArial,
                                     Brushes.Black, iPrinterRight - 20, 10, strFormat);
-                            if (bLine) e.Graphics.DrawLine(new Pen(Color.Gray, 1), new Point(20, 22), new Point(iPrinterRight - 20, 22));
+                            fArial.Dispose();
+                            if (bLine) e.Graphics.DrawLine(Pens.Gray, new Point(20, 22), new Point(iPrinterRight - 20, 22));
                             iPage++;
                             sStrana = "Stranica: " + iPage.ToString();
-                            e.Graphics.DrawString(sStrana, new Font("Arial", 7, FontStyle.Italic),
+                            using (Font fItalic = new Font("Arial", 7, FontStyle.Italic))
+                            e.Graphics.DrawString(sStrana, fItalic,
                                     Brushes.Black, iPrinterRight - 20, iPrinterBottom - 20, strFormat);
                             strFormat = new StringFormat();
                             strFormat.Alignment = StringAlignment.Center;
-                            e.Graphics.DrawString(sNaslov, new Font("Arial", iNaslovH, FontStyle.Regular),
+                            using (Font fNaslov = new Font("Arial", iNaslovH, FontStyle.Regular))
+                            e.Graphics.DrawString(sNaslov, fNaslov,
                                     Brushes.Black, new RectangleF(0, 25, iPrinterRight, 20), strFormat);
 
                             iTopMargin = e.MarginBounds.Top;
 
                             foreach (DataGridViewColumn GridCol in DATA_GRID_PRN.Columns)
                             {
-                                e.Graphics.FillRectangle(new SolidBrush(Color.LightGray),
+                                e.Graphics.FillRectangle(Brushes.LightGray,
                                     new Rectangle((int)arrColumnLefts[iCount], iTopMargin,
                                     (int)arrColumnWidths[iCount], iHeaderHeight));
 
                                 e.Graphics.DrawRectangle(Pens.Black, new Rectangle((int)arrColumnLefts[iCount],
                                         iTopMargin, (int)arrColumnWidths[iCount], iHeaderHeight));
 
+                                using (SolidBrush brush = new SolidBrush(GridCol.InheritedStyle.ForeColor))
                                 e.Graphics.DrawString(GridCol.HeaderText, GridCol.InheritedStyle.Font,
-                                        new SolidBrush(GridCol.InheritedStyle.ForeColor),
+                                        brush,
                                         new RectangleF((int)arrColumnLefts[iCount], iTopMargin + 2,
                                         (int)arrColumnWidths[iCount], iHeaderHeight), strFormat);
                                 iCount++;
@@ -276,8 +281,9 @@ namespace LanneLix
                                 }
                                 else strFormat.Alignment = StringAlignment.Near;
 
+                                using (SolidBrush brush = new SolidBrush(Cel.InheritedStyle.ForeColor))
                                 e.Graphics.DrawString(Cel.FormattedValue.ToString(), Cel.InheritedStyle.Font,
-                                    new SolidBrush(Cel.InheritedStyle.ForeColor), new RectangleF((int)arrColumnLefts[iCount],
+                                    brush, new RectangleF((int)arrColumnLefts[iCount],
                                     iTopMargin + 1f, (int)(arrColumnWidths[iCount]), iCellHeight),
                                     strFormat);
 

@@ -78,22 +78,26 @@ namespace LanneLix
       {
         MessageBox.Show("Error database params not exist");
         this.Close();
+        return;
       }
       if (ExchangeSettings.szUid.Length == 0)
       {
         MessageBox.Show("Error user id params not exist");
         this.Close();
+        return;
       }
       if (ExchangeSettings.Password.Length == 0)
       {
         MessageBox.Show("Error database pwd params not exist");
         this.Close();
+        return;
       }
       string sMsgError = "";
       if (!DBHelper.CheckConnection(out sMsgError))
       {
         MessageBox.Show("Error Connectio to database: " + ExchangeSettings.szDataBase);
         this.Close();
+        return;
       }
       if (RegistryConfig.oib != ExchangeSettings.FiscalOib)
       { MessageBox.Show("Error OIB comparison: Certifikat=" + RegistryConfig.oib + ", Mjenjačnica=" + ExchangeSettings.FiscalOib); }
@@ -194,7 +198,7 @@ namespace LanneLix
       }
       lblDatum.Hide();
       lblOd.Hide(); lblDo.Hide();
-      dtDatumObrade.Hide(); dtOd.Show(); dtDo.Show();
+      dtDatumObrade.Hide(); dtOd.Hide(); dtDo.Hide();
       btnFiskaliziraj.Hide(); btnIspis.Hide(); btnPrikazi.Hide();
       lblMessage.Text = "IZBOR KOJI POČINJE SA:  [ " + sWhat + " ]  NE POSTOJI";
       cmbIzbornik.Text = "";
@@ -259,6 +263,10 @@ namespace LanneLix
       {
         ShowFormFisk("??");
         return;
+      }
+      if (sMsgError.Length > 0)
+      {
+        lblMessage.Text = "ERROR - " + sMsgError;
       }
 
       DATA_GRID_RACUNI.AutoGenerateColumns = false;
@@ -431,6 +439,7 @@ namespace LanneLix
         arrColumnLefts.Clear();
         arrColumnWidths.Clear();
         iCellHeight = 0;
+        iHeaderHeight = 0;
         iRow = 0;
         bFirstPage = true;
         bNewPage = true;
@@ -470,8 +479,8 @@ namespace LanneLix
                            iTotalWidth * iTotalWidth * ((double)e.MarginBounds.Width /
                            iTotalWidth));
 
-            iHeaderHeight = (int)(e.Graphics.MeasureString(GridCol.HeaderText,
-                        GridCol.InheritedStyle.Font, iTmpWidth).Height) + 11;
+            iHeaderHeight = Math.Max(iHeaderHeight, (int)(e.Graphics.MeasureString(GridCol.HeaderText,
+                        GridCol.InheritedStyle.Font, iTmpWidth).Height) + 11);
 
             // Save width and height of headers
             arrColumnLefts.Add(iLeftMargin);
@@ -499,9 +508,9 @@ namespace LanneLix
             if (bNewPage)
             {
               // Draw Header
-              e.Graphics.DrawString(sNaslov, new Font(DATA_GRID_RACUNI.Font,
-                        FontStyle.Bold), Brushes.Black, e.MarginBounds.Left, e.MarginBounds.Top -
-                        e.Graphics.MeasureString(sNaslov, new Font(DATA_GRID_RACUNI.Font, FontStyle.Bold),
+              Font fBold = new Font(DATA_GRID_RACUNI.Font, FontStyle.Bold);
+              e.Graphics.DrawString(sNaslov, fBold, Brushes.Black, e.MarginBounds.Left, e.MarginBounds.Top -
+                        e.Graphics.MeasureString(sNaslov, fBold,
                         e.MarginBounds.Width).Height - 13);
 
               // Draw Page number
@@ -509,18 +518,16 @@ namespace LanneLix
 
               string sPageNumber = "Stranica: " + iPage.ToString() + " / " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToShortTimeString();
 
-              e.Graphics.DrawString(sPageNumber, new Font(DATA_GRID_RACUNI.Font,
-                        FontStyle.Bold), Brushes.Black, e.MarginBounds.Left + (e.MarginBounds.Width
-                        - e.Graphics.MeasureString(sPageNumber, new Font(DATA_GRID_RACUNI.Font,
-                        FontStyle.Bold), e.MarginBounds.Width).Width), e.MarginBounds.Top -
-                        e.Graphics.MeasureString(sNaslov, new Font(new Font(DATA_GRID_RACUNI.Font,
-                        FontStyle.Bold), FontStyle.Bold), e.MarginBounds.Width).Height - 13);
+              e.Graphics.DrawString(sPageNumber, fBold, Brushes.Black, e.MarginBounds.Left + (e.MarginBounds.Width
+                        - e.Graphics.MeasureString(sPageNumber, fBold, e.MarginBounds.Width).Width), e.MarginBounds.Top -
+                        e.Graphics.MeasureString(sNaslov, fBold, e.MarginBounds.Width).Height - 13);
+              fBold.Dispose();
 
               //Draw Columns
               iTopMargin = e.MarginBounds.Top;
               foreach (DataGridViewColumn GridCol in DATA_GRID_RACUNI.Columns)
               {
-                e.Graphics.FillRectangle(new SolidBrush(Color.LightGray),
+                e.Graphics.FillRectangle(Brushes.LightGray,
                     new Rectangle((int)arrColumnLefts[iCount], iTopMargin,
                     (int)arrColumnWidths[iCount], iHeaderHeight));
 
@@ -528,8 +535,9 @@ namespace LanneLix
                     new Rectangle((int)arrColumnLefts[iCount], iTopMargin,
                     (int)arrColumnWidths[iCount], iHeaderHeight));
 
+                using (SolidBrush brush = new SolidBrush(GridCol.InheritedStyle.ForeColor))
                 e.Graphics.DrawString(GridCol.HeaderText,
-                    GridCol.InheritedStyle.Font, new SolidBrush(GridCol.InheritedStyle.ForeColor),
+                    GridCol.InheritedStyle.Font, brush,
                     new RectangleF((int)arrColumnLefts[iCount], iTopMargin,
                     (int)arrColumnWidths[iCount], iHeaderHeight), strFormat);
                 iCount++;
@@ -551,8 +559,9 @@ namespace LanneLix
                 {
                   strFormat.Alignment = StringAlignment.Near;
                 }
+                using (SolidBrush brush = new SolidBrush(Cel.InheritedStyle.ForeColor))
                 e.Graphics.DrawString(Cel.FormattedValue.ToString(),
-                        Cel.InheritedStyle.Font, new SolidBrush(Cel.InheritedStyle.ForeColor),
+                        Cel.InheritedStyle.Font, brush,
                         new RectangleF((int)arrColumnLefts[iCount], iTopMargin,
                         (int)arrColumnWidths[iCount], iCellHeight), strFormat);
               }
@@ -593,7 +602,7 @@ namespace LanneLix
       stopwatch.Start();
       XmlDocument docXMLCis = TS.PosaljiEcho("Echo servera porezne uprave je ok");
       stopwatch.Stop();
-      string sT = string.Format("Odziv: {0}.{1} [ss.msec] ", stopwatch.Elapsed.Seconds, stopwatch.Elapsed.Milliseconds);
+      string sT = string.Format("Odziv: {0}.{1:000} [ss.msec] ", stopwatch.Elapsed.Seconds, stopwatch.Elapsed.Milliseconds);
       if (docXMLCis != null)
       {
         string sErrMessage = "";
