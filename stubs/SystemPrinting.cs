@@ -11,16 +11,32 @@ namespace System.Printing
         Connections
     }
 
-    public class PrintQueue
+    // the queues, the collection and the server hold no handles here: Dispose has nothing to release
+    public class PrintQueue : IDisposable
     {
         public string Name { get; set; }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class LocalPrintServer
+    public class PrintQueueCollection : List<PrintQueue>, IDisposable
     {
-        public List<PrintQueue> GetPrintQueues(EnumeratedPrintQueueTypes[] types)
+        public void Dispose()
         {
-            List<PrintQueue> queues = new List<PrintQueue>();
+        }
+    }
+
+    public class LocalPrintServer : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+
+        public PrintQueueCollection GetPrintQueues(EnumeratedPrintQueueTypes[] types)
+        {
+            PrintQueueCollection queues = new PrintQueueCollection();
             foreach (string name in PrinterSettings.InstalledPrinters)
             {
                 queues.Add(new PrintQueue { Name = name });

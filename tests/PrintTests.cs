@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Printeri;
@@ -144,7 +146,7 @@ namespace LanneLix.Tests
             frm.Show();
             Helpers.Field<TextBox>(frm, "tb_naziv").Text = "/dev/usb/lp0";
             Helpers.Field<ComboBox>(frm, "cb_code").SelectedIndex = 2;
-            Helpers.Field<ComboBox>(frm, "cb_driver").SelectedIndex = 1;
+            Helpers.Field<ComboBox>(frm, "cb_driver").Text = "Epson TM-T20";   // typed, not in the list
             Helpers.Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
             frm.Close();
             PrinterParams.Printers = null;
@@ -153,7 +155,48 @@ namespace LanneLix.Tests
 
             Assert.Equal("/dev/usb/lp0", PrinterParams.Printers[0].szNaziv);
             Assert.Equal("1250->csdz", PrinterParams.Printers[0].szKodnaStrana);
-            Assert.Equal("STAR KITCHEN", PrinterParams.Printers[0].szDriver);
+            Assert.Equal("Epson TM-T20", PrinterParams.Printers[0].szDriver);
+        }
+
+        [Fact]
+        public void PrinterSettings_OpenedFromTheTrayMenu_AreReleasedWhenClosed()
+        {
+            ContextMenuStrip menu = new ContextMenus().Create();
+
+            List<Form> dialogs = Helpers.ClosingDialogs(() => menu.Items[0].PerformClick());
+
+            Assert.IsType<PRN_CONFIG>(dialogs.Single());
+            Assert.True(dialogs.Single().IsDisposed);
+        }
+
+        [Fact]
+        public void PrnConfig_PrinterList_OnAMachineWithoutPrinters_IsEmpty()
+        {
+            string cups = Environment.GetEnvironmentVariable("CUPS_SERVER");
+            Environment.SetEnvironmentVariable("CUPS_SERVER", root + "/no-cups.sock");
+            int listed = -1;
+            Exception error = null;
+            Thread screen = new Thread(() =>   // a thread of its own: libcups reads CUPS_SERVER once in each thread
+            {
+                try
+                {
+                    PRN_CONFIG frm = new PRN_CONFIG();
+                    frm.Show();
+                    Helpers.Call(frm, "btnPrintTo_Click", null, EventArgs.Empty);
+                    listed = Helpers.Field<ComboBox>(frm, "cmb_printers").Items.Count;
+                    frm.Close();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            screen.Start();
+            screen.Join();
+            Environment.SetEnvironmentVariable("CUPS_SERVER", cups);
+
+            Assert.Null(error);
+            Assert.Equal(0, listed);
         }
 
         [Fact]
@@ -168,6 +211,10 @@ namespace LanneLix.Tests
             }
             Helpers.Field<ComboBox>(frm, "cmbLevel").Text = "Q";
             Helpers.Call(frm, "btn_spremi_Click", null, EventArgs.Empty);
+            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\SELDARA\Xchange\Params"))
+            {
+                rk.SetValue("dPrinterMult", "");
+            }
             PrintOptions.bDrawerPIN2 = PrintOptions.bIznosDblH = PrintOptions.bAddEmptyRow = false;
             PrintOptions.bGraficQR = true;
             PrintOptions.iLevel = 0;
@@ -178,6 +225,7 @@ namespace LanneLix.Tests
             Assert.True(PrintOptions.bDrawerPIN2 && PrintOptions.bIznosDblH && PrintOptions.bAddEmptyRow);
             Assert.False(PrintOptions.bGraficQR);
             Assert.Equal(2, PrintOptions.iLevel);
+            Assert.Equal(260, PrintOptions.dPrinterMult);   // the fallback for a value that is not a number
         }
 
         [Theory]

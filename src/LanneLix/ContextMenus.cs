@@ -25,7 +25,10 @@ namespace LanneLix
 
         private void Printers_Click(object sender, EventArgs e)
         {
-            new PRN_CONFIG().ShowDialog();
+            using (PRN_CONFIG frm = new PRN_CONFIG())
+            {
+                frm.ShowDialog();
+            }
         }
 
         private void Exit_Click(object sender, EventArgs e)

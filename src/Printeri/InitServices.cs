@@ -130,6 +130,7 @@ namespace Printeri
             PrintOptions.bDrawerPIN2 = (string)registry.GetValue("bDrawerPIN2", "0") == "0" ? false : true;
             PrintOptions.bAddEmptyRow = (string)registry.GetValue("bAddEmptyRow", "0") == "0" ? false : true;
             PrintOptions.bIznosDblH = (string)registry.GetValue("bIznosDblH", "0") == "0" ? false : true;
+            CloseRegistry();
         }
 
         private void OpenRegistry(string regPath)

@@ -40,7 +40,7 @@ namespace Printeri
         {
             SetDfltParams();
 
-            PrinterModel pm = new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text, cb_driver.SelectedItem.ToString(), cb_code.SelectedItem.ToString(), tb_printer_port.Text, cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false);
+            PrinterModel pm = new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text, cb_driver.Text, cb_code.Text, tb_printer_port.Text, cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false);
             PrinterParams.Printers[pm.iPosition] = pm;
 
             InitServices.SaveSettings();
@@ -48,8 +48,8 @@ namespace Printeri
 
         private void btnGlobalParams_Click(object sender, System.EventArgs e)
         {
-            GLOBAL_PARAMS glob = new GLOBAL_PARAMS();
-            glob.ShowDialog();
+            using (GLOBAL_PARAMS glob = new GLOBAL_PARAMS())
+                glob.ShowDialog();
         }
 
         private void btnPrnInfo_Click(object sender, System.EventArgs e)
@@ -66,7 +66,7 @@ namespace Printeri
         private void btn_test_Click(object sender, System.EventArgs e)
         {
             SetDfltParams();
-            bool bResult = Printeri.Services.PrintServices.PrintTest(new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text, cb_driver.SelectedItem.ToString(), cb_code.SelectedItem.ToString(), tb_printer_port.Text, cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false));
+            bool bResult = Printeri.Services.PrintServices.PrintTest(new PrinterModel(cb_printer.SelectedIndex, tb_naziv.Text, cb_driver.Text, cb_code.Text, tb_printer_port.Text, cb_upper.Checked, cb_raw.Checked, (int)num_left.Value, (int)num_cut.Value, (int)num_wait.Value, (int)num_skip.Value, (int)numCopy1.Value, (int)numCopy2.Value, chkDisableCut1.Checked, chkDisableCut2.Checked, false));
             if (!bResult)
             {
                 MessageBox.Show("Ne mogu pronaći printer??");
@@ -82,7 +82,7 @@ namespace Printeri
             {
                 cmb_printers.Items.Add(printer);
             }
-            cmb_printers.SelectedIndex = 0;
+            if (cmb_printers.Items.Count > 0) cmb_printers.SelectedIndex = 0;
         }
 
         private void cmb_printers_Leave(object sender, System.EventArgs e)
@@ -101,7 +101,13 @@ namespace Printeri
         {
             get
             {
-                return new LocalPrintServer().GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections }).ToList().Cast<PrintQueue>().Select(printer => printer.Name).ToList();
+                using (LocalPrintServer server = new LocalPrintServer())
+                using (PrintQueueCollection queues = server.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections }))
+                {
+                    List<string> names = queues.ToList().Cast<PrintQueue>().Select(printer => printer.Name).ToList();
+                    foreach (PrintQueue printer in queues) printer.Dispose();
+                    return names;
+                }
             }
         }
 

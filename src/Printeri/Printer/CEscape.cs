@@ -92,8 +92,8 @@ namespace Printeri.Printer
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append((char)0x1B);
-            sb.Append('R');
-            sb.Append((char)15);
+            sb.Append('t');
+            sb.Append((char)0);
             return sb.ToString();
         }
 
@@ -341,8 +341,7 @@ namespace Printeri.Printer
             if (PrintOptions.bGraficQR)
             {
                 // Start grafiski QR
-                PrintQrGraf(lp, szQRCode);
-                return true;
+                return PrintQrGraf(lp, szQRCode);
             }
 
             //FOR EPSON ONLY
@@ -420,6 +419,8 @@ namespace Printeri.Printer
                         }
 
                         sfd.Reset();
+                        sfd.Dispose();
+                        pb.BackgroundImage.Dispose();
                         pb.Dispose();
                     }
                 }
@@ -434,7 +435,11 @@ namespace Printeri.Printer
                 return false;
             }
 
-            byte[] filec = Image.ImageToEscPos(new Bitmap(sImageFile));
+            byte[] filec;
+            using (Bitmap bmp = new Bitmap(sImageFile))
+            {
+                filec = Image.ImageToEscPos(bmp);
+            }
             byte[] cAlignCenter = { 27, 97, 49 };
 
             byte[] prestr = { 27, 64 };
