@@ -18,12 +18,13 @@ namespace LanneLix.Tests
         [Fact]
         public void StrToDataTableN_TakesEachDefaultAfterTheColon()
         {
-            System.Data.DataTable dt = AppUtilities.strToDataTableN("n=I:5,s=S:ab,f=b:,x=S");
+            System.Data.DataTable dt = AppUtilities.strToDataTableN("n=I:5,s=S:ab,f=b:,x=S,y=B:");
 
             Assert.Equal(5, dt.Columns["n"].DefaultValue);
             Assert.Equal("ab", dt.Columns["s"].DefaultValue);
             Assert.Equal(false, dt.Columns["f"].DefaultValue);
             Assert.Equal("", dt.Columns["x"].DefaultValue);
+            Assert.Equal(new byte[0], dt.Columns["y"].DefaultValue);
         }
 
         [Fact]

@@ -43,6 +43,13 @@ namespace LanneLix.Tests
             }
 
             Assert.Equal(cer, File.ReadAllBytes(root + "/app/fiskalcis.cer"));
+
+            using (Helpers.ServeFile("other.zip", zip.ToArray(), out url))
+            {
+                RegistryConfig.URLTxt = url;
+                AppUtilities.DohvatiCertZipFile(root + "/app", root + "/app/fiskalcistest.cer");
+            }
+            Assert.Contains("D960", File.ReadAllText(Directory.GetFiles(AppState.sLogDir, "*-Error.log")[0]));   // no certificate: said in the error log
         }
     }
 }

@@ -275,7 +275,7 @@ namespace LanneLix
                         dc.DataType = System.Type.GetType("System.Byte[]");
                         if (dval.Length == 0)
                         {
-                            dc.DefaultValue = "";
+                            dc.DefaultValue = new byte[0];
                         }
                         else
                         {
@@ -514,6 +514,10 @@ namespace LanneLix
             {
                 ZipClass.UnzipFile(sFullPath, sAplCerPath, out sMsg);
                 System.Threading.Thread.Sleep(100);
+            }
+            if (!File.Exists(sAplCerPath))
+            {
+                TrcLogError("D960", "Greška kod dohvata certifikata: " + RegistryConfig.URLTxt + " " + sMsg);
             }
         }
 
@@ -1297,8 +1301,8 @@ namespace LanneLix
                 Printeri.PrintOptions.iLevel = (sL == "L") ? 0 : (sL == "M") ? 1 : (sL == "Q") ? 2 : 3;
 
                 string sPMult = (string)rgg.GetValue("dPrinterMult", "200");
-                Printeri.PrintOptions.dPrinterMult = 260;
-                double.TryParse(sPMult, out Printeri.PrintOptions.dPrinterMult);
+                if (!double.TryParse(sPMult, out Printeri.PrintOptions.dPrinterMult))
+                    Printeri.PrintOptions.dPrinterMult = 260;
 
                 int.TryParse(((string)rgg.GetValue("iLineSpace", "0")), out Printeri.PrintOptions.iLineSpace);
 

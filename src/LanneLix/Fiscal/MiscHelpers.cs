@@ -53,9 +53,9 @@ namespace LanneLix.Fiscal
             {
                 string sFirma = cert.Subject.Trim();
                 int pos = sFirma.LastIndexOf("C=HR");
-                string sPoslije = sFirma.Substring(1, pos - 1);
+                string sPoslije = sFirma.Substring(1, Math.Max(pos - 1, 0));
                 pos = sPoslije.LastIndexOf("HR");
-                sOIB = sPoslije.Substring(pos + 2, 11);
+                sOIB = pos < 0 ? "" : sPoslije.Substring(pos + 2, Math.Min(11, sPoslije.Length - pos - 2));
                 if (sOIB.Length != 11) sOIB = "";
             }
             return sOIB;
@@ -120,6 +120,10 @@ namespace LanneLix.Fiscal
                 }
             }
 
+            if (encrypted.Length == 0)
+            {
+                return "";
+            }
             string md5hash = GetMD5Hash(encrypted);
 
             // dekriptiranje
@@ -1782,7 +1786,7 @@ namespace LanneLix.Fiscal
             {
                 return;
             }
-            TrcOutLog("D299", InvoiceFiles.sFileOut, sExcept);
+            TrcOutLog("D299", sOutFile, sExcept);
             if (File.Exists(sOutFile))
             {
                 File.Move(sPath, sErrFile);

@@ -35,6 +35,7 @@ namespace LanneLix.Fiscal
                     break;
                 }
             }
+            store.Close();
 
             return pronadjenCertifikat;
         }
@@ -74,6 +75,7 @@ namespace LanneLix.Fiscal
                     break;
                 }
             }
+            store.Close();
 
             return pronadjenCertifikat;
         }
@@ -81,10 +83,10 @@ namespace LanneLix.Fiscal
         // potpisivanje dokumenta 
         public static XmlDocument PotpisiXmlDokument(XmlDocument dokument, X509Certificate2 certifikat)
         {
-            // get signing key
-            var provider = (System.Security.Cryptography.RSACryptoServiceProvider)certifikat.PrivateKey;
             try
             {
+                // get signing key
+                var provider = (System.Security.Cryptography.RSACryptoServiceProvider)certifikat.PrivateKey;
                 SignedXml signedXml = new SignedXml(dokument)
                 {
                     SigningKey = provider,

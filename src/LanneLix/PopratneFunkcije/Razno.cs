@@ -61,9 +61,9 @@ namespace LanneLix.PopratneFunkcije
             {
                 subject = clientCertificate.Subject.Trim();
                 int pos1 = subject.LastIndexOf("C=HR");              //CroaTrust
-                subject = subject.Substring(1, pos1 - 1);        //CroaTrust
+                subject = subject.Substring(1, Math.Max(pos1 - 1, 0));        //CroaTrust
                 pos1 = subject.LastIndexOf("HR");                //CroaTrust
-                res = subject.Substring(pos1 + 2, 11);           //CroaTrust
+                res = pos1 < 0 ? "" : subject.Substring(pos1 + 2, Math.Min(11, subject.Length - pos1 - 2));           //CroaTrust
                 if (res.Length != 11)
                     res = "";
             }
@@ -129,6 +129,8 @@ namespace LanneLix.PopratneFunkcije
                     MessageBox.Show(ex.Message, ex.GetType().ToString(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
+            if (encrStr.Length == 0)
+                return "";
             //Return hash as hex string
             res = GetMD5Hash(encrStr);
             string dd = DecryptString(clientCertificate, encrStr);
